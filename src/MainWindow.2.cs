@@ -1,0 +1,959 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using API;
+
+namespace BraviRo
+{
+	/// <summary>
+	/// MainWindow.xaml 的交互逻辑
+	/// </summary>
+	public partial class MainWindow : Window
+	{
+		#region Control lable Name and Content
+		public string findFunctionName(byte[] functionCode, int nButtonIdx)
+		{
+			// Case numbers are indexes returned by indexOfFunctionTable, not raw code bytes; 27 to
+			// 29 have no case and fall to the disabled label.
+			switch (this.indexOfFunctionTable(functionCode))
+			{
+				case 0:
+					return GM62.strFuncButtonL;
+				case 1:
+					return GM62.strFuncButtonR;
+				case 2:
+					return GM62.strFuncButtonM;
+				case 3:
+					return GM62.strFuncButtonX1;
+				case 4:
+					return GM62.strFuncButtonX2;
+				case 5:
+					return GM62.strFuncScrollUp;
+				case 6:
+					return GM62.strFuncScrollDown;
+				case 7:
+					return GM62.strFuncDoubleClks;
+				case 8:
+					// When the key sequence cannot be turned into text, the generic hotkey label
+					// is shown.
+					try
+					{
+						return HidTable.strCodeSequnces(functionCode);
+					}
+					catch (Exception)
+					{
+						return GM62.strFuncHotkey;
+					}
+				case 9:
+					return GM62.strFuncDpi1;
+				case 10:
+					return GM62.strFuncDpi2;
+				case 11:
+					return GM62.strFuncDpi3;
+				case 12:
+					return GM62.strFuncDpi4;
+				case 13:
+					return GM62.strFuncDpiInc;
+				case 14:
+					return GM62.strFuncDpiDec;
+				case 15:
+					return GM62.strFuncDpiCycle;
+				case 16:
+					return GM62.strFuncAim;
+				case 17:
+					return GM62.strFuncMode1;
+				case 18:
+					return GM62.strFuncMode2;
+				case 19:
+					return GM62.strFuncMode3;
+				case 20:
+					return GM62.strFuncModeInc;
+				case 21:
+					return GM62.strFuncModeDec;
+				case 22:
+					return GM62.strFuncModeCycle;
+				case 23:
+					return GM62.strFuncIMode1;
+				case 24:
+					return GM62.strFuncIMode2;
+				case 25:
+					return GM62.strFuncIMode3;
+				case 26:
+					// The program slot is in byte 4; with no program in that slot, or on any
+					// error, the generic launch label is shown.
+					try
+					{
+						string launchProgram = getLaunchProgram(functionCode[4]);
+						if (launchProgram != null)
+						{
+							return System.IO.Path.GetFileNameWithoutExtension(launchProgram);
+						}
+					}
+					catch (Exception)
+					{
+					}
+					return GM62.strFuncLaunch;
+				case 30:
+					return GM62.strFuncPlay;
+				case 31:
+					return GM62.strFuncStop;
+				case 32:
+					return GM62.strFuncPrev;
+				case 33:
+					return GM62.strFuncNext;
+				case 34:
+					return GM62.strFuncVolInc;
+				case 35:
+					return GM62.strFuncVolDec;
+				case 36:
+					return GM62.strFuncMute;
+				case 37:
+					try
+					{
+						byte profileNum = ProfileData.ProfileNum;
+						// Only these button indexes have a stored macro name; any other index
+						// falls through to the generic macro label.
+						switch (nButtonIdx)
+						{
+							case 1:
+								return ProfileData.Macro1Name;
+							case 2:
+								return ProfileData.Macro2Name;
+							case 4:
+								return ProfileData.Macro4Name;
+							case 5:
+								return ProfileData.Macro5Name;
+							case 6:
+								return ProfileData.Macro6Name;
+							case 7:
+								return ProfileData.Macro7Name;
+							case 25:
+								return ProfileData.Macro25Name;
+							case 26:
+								return ProfileData.Macro26Name;
+						}
+					}
+					catch (Exception)
+					{
+					}
+					return GM62.strFuncMacro;
+				default:
+					return GM62.strFuncDisabled;
+			}
+		}
+		public int indexOfFunctionTable(byte[] function)
+		{
+			// Codes of these types carry extra bytes (a key sequence, a program slot, a macro or
+			// aim parameter), so they are matched on the first byte alone instead of against the
+			// whole table entry.
+			if (function[0] == 6)
+			{
+				return 37;
+			}
+			if (function[0] == 16)
+			{
+				return 16;
+			}
+			if (function[0] == 15)
+			{
+				return 26;
+			}
+			if (function[0] == 2)
+			{
+				return 8;
+			}
+			// Every other code has to match a FunctionTable entry byte for byte, length included;
+			// the index found is the case number used by findFunctionName.
+			for (int i = 0; i < GM62.FunctionTable.Length; i++)
+			{
+				if (this.IsSameFunctionCode(function, GM62.FunctionTable[i]))
+				{
+					return i;
+				}
+			}
+			// An unknown code gives -1, which findFunctionName shows as disabled.
+			return -1;
+		}
+
+		public bool IsSameFunctionCode(byte[] source, byte[] targetCode)
+		{
+			// Arrays of different lengths never match, even if one is a prefix of the other.
+			if (source.Length != targetCode.Length)
+			{
+				return false;
+			}
+			for (int i = 0; i < source.Length; i++)
+			{
+				if (source[i] != targetCode[i])
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		public bool IsDeviceButtonSetting(object source)
+		{
+			// A source that is not a FrameworkElement throws on the Name access and is caught, so
+			// the result is false.
+			try
+			{
+				FrameworkElement frameworkElement = source as FrameworkElement;
+				if (frameworkElement.Name.Equals("BTNFL"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNFR"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNFW"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNFU"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNFD"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNX1"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNX2"))
+				{
+					return true;
+				}
+				if (frameworkElement.Name.Equals("BTNFDPI"))
+				{
+					return true;
+				}
+			}
+			catch (Exception)
+			{
+			}
+			return false;
+		}
+
+		public bool IsDisabledFunction(object obj)
+		{
+			// A button counts as disabled only by its style; the style set in
+			// setToDisabledFunction has to stay the same resource.
+			return (obj as System.Windows.Controls.RadioButton).Style == (Style)TryFindResource("TSUBBTN_FRAME");
+		}
+
+		public void setToDisabledFunction(object targetObj)
+		{
+			(targetObj as System.Windows.Controls.RadioButton).Style = (Style)TryFindResource("TSUBBTN_FRAME");
+			// The style is set first, and then the disabled code is stored through
+			// AssinKeyFunction.
+			AssinKeyFunction(targetObj, GM62.funcDisabled, null);
+		}
+
+		public void ShowKeyFunction(System.Windows.Controls.RadioButton KEY, byte[] codes, int Button)
+		{
+			// Bit 7 of the first byte is cleared before lookup, so a stored code of 128 + n is
+			// shown and matched as n; this changes the caller's array in place.
+			if (codes[0] >= 128)
+			{
+				codes[0] -= 128;
+			}
+			// When bit 5 of m_Memory[7] is set, a DPI cycle assignment is shown as disabled; the
+			// same bit is set by Dispatch_LockDPI action 1 and cleared by action 0.
+			if ((int)GM62.funcDpiCycle[0] == (int)codes[0] && (m_Memory[7] & 32) == 32)
+			{
+				codes[0] = GM62.funcDisabled[0];
+			}
+			this.getDeviceButtonLabel(KEY).Content = this.findFunctionName(codes, Button);
+			// The possibly modified code array becomes the button's DataContext, so later reads of
+			// the button see the masked first byte.
+			KEY.DataContext = codes;
+			// A launch code (first byte 15) with an icon gets the icon style and returns early,
+			// skipping the DPI button on/off update below.
+			if (codes[0] == 15)
+			{
+				ImageBrush launchProgramIcon = this.getLaunchProgramIcon(codes[4]);
+				if (launchProgramIcon != null)
+				{
+					KEY.Style = (Style)TryFindResource("TQLAUNCHICON");
+					KEY.Background = launchProgramIcon;
+					return;
+				}
+			}
+			KEY.Style = this.findFunctionStyle(codes);
+			// B7 values from 128 to 254 turn the DPI button off; 255 is left out, so it shows the
+			// button as on.
+			if (ProfileData.B7[0] >= 128 && ProfileData.B7[0] != 255)
+			{
+				BUTTON_OFF.IsChecked = new bool?(true);
+				BTNFDPI.IsEnabled = false;
+				BTNFDPI_OFF.Visibility = Visibility.Visible;
+				return;
+			}
+			BUTTON_ON.IsChecked = new bool?(true);
+			BTNFDPI.IsEnabled = true;
+			BTNFDPI_OFF.Visibility = Visibility.Collapsed;
+		}
+
+		#endregion
+
+		#region Button Definition
+		void SubPageBasic_Selected(object sender, RoutedEventArgs e)
+		{
+			ShowSubPage_Basic();
+		}
+
+		void SubPageAdvance_Selected(object sender, RoutedEventArgs e)
+		{
+			this.ShowSubPage_Advance();
+		}
+
+		void SubPageMacro_Selected(object sender, RoutedEventArgs e)
+		{
+			this.ShowSubPage_Macro();
+		}
+
+		void FuncSetting_DoubleClicked(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			// CheckLeftButton returning true ends the handler without assigning a hotkey.
+			if (this.CheckLeftButton(sender))
+			{
+				return;
+			}
+			this.AssinKeyFunction(sender, GM62.funcHotkey, string.Empty);
+		}
+
+		#endregion
+
+		#region DPI Operation and Bingding
+		public void createDpiBindValidation()
+		{
+			bindingDpiValidation(this.DPI1_XY_X, this.DPI1_SLIDER);
+			bindingDpiValidation(this.DPI1_XY_Y, this.DPI1_SLIDER);
+			bindingDpiValidation(this.DPI1_X, this.DPI1_SLIDERX);
+			bindingDpiValidation(this.DPI1_Y, this.DPI1_SLIDERY);
+			bindingDpiValidation(this.DPI2_XY_X, this.DPI2_SLIDER);
+			bindingDpiValidation(this.DPI2_XY_Y, this.DPI2_SLIDER);
+			bindingDpiValidation(this.DPI2_X, this.DPI2_SLIDERX);
+			bindingDpiValidation(this.DPI2_Y, this.DPI2_SLIDERY);
+			bindingDpiValidation(this.DPI3_XY_X, this.DPI3_SLIDER);
+			bindingDpiValidation(this.DPI3_XY_Y, this.DPI3_SLIDER);
+			bindingDpiValidation(this.DPI3_X, this.DPI3_SLIDERX);
+			bindingDpiValidation(this.DPI3_Y, this.DPI3_SLIDERY);
+			bindingDpiValidation(this.DPI4_XY_X, this.DPI4_SLIDER);
+			bindingDpiValidation(this.DPI4_XY_Y, this.DPI4_SLIDER);
+			bindingDpiValidation(this.DPI4_X, this.DPI4_SLIDERX);
+			bindingDpiValidation(this.DPI4_Y, this.DPI4_SLIDERY);
+			bindingDpiValidation(this.SNIPER_XY_X, this.SNIPER_SLIDERXY);
+			bindingDpiValidation(this.SNIPER_XY_Y, this.SNIPER_SLIDERXY);
+			bindingDpiValidation(this.SNIPER_X, this.SNIPER_SLIDERX);
+			bindingDpiValidation(this.SNIPER_Y, this.SNIPER_SLIDERY);
+		}
+		public void bindingDpiValidation(System.Windows.Controls.TextBox text, System.Windows.Controls.Slider slider)
+		{
+			// Each text box is bound to its slider's Value and updated on every change, so the
+			// range rule checks values as they are typed.
+			System.Windows.Data.Binding binding = new System.Windows.Data.Binding("Value");
+			binding.Source = slider;
+			binding.UpdateSourceTrigger = System.Windows.Data.UpdateSourceTrigger.PropertyChanged;
+			binding.ValidationRules.Add(new DpiRangeValidationRule());
+			text.SetBinding(System.Windows.Controls.TextBox.TextProperty, binding);
+		}
+		#endregion
+
+		public void addDpiDynamicEventHandle()
+		{
+			this.IDP.Checked += new RoutedEventHandler(this.SwapToDpiIndependent);
+			this.IDP.Unchecked += new RoutedEventHandler(this.SwapToDpiDependent);
+			this.SNIPER_IDP.Checked += new RoutedEventHandler(this.SwapToSniperIndependent);
+			this.SNIPER_IDP.Unchecked += new RoutedEventHandler(this.SwapToSniperDependent);
+			this.DPTL1.Checked += new RoutedEventHandler(this.DPI1_Enabled);
+			this.DPTL1.Unchecked += new RoutedEventHandler(this.DPI1_Disabled);
+			this.DPTL2.Checked += new RoutedEventHandler(this.DPI2_Enabled);
+			this.DPTL2.Unchecked += new RoutedEventHandler(this.DPI2_Disabled);
+			this.DPTL3.Checked += new RoutedEventHandler(this.DPI3_Enabled);
+			this.DPTL3.Unchecked += new RoutedEventHandler(this.DPI3_Disabled);
+			this.DPTL4.Checked += new RoutedEventHandler(this.DPI4_Enabled);
+			this.DPTL4.Unchecked += new RoutedEventHandler(this.DPI4_Disabled);
+			this.LOW.Checked += new RoutedEventHandler(this.Selected_DoF_LOW);
+			this.MIDDLE.Checked += new RoutedEventHandler(this.Selected_DoF_MIDDLE);
+			this.HIGH.Checked += new RoutedEventHandler(this.Selected_DoF_HIGH);
+			this.ANGLE_OFF.Checked += new RoutedEventHandler(this.Selected_SNAP_OFF);
+			this.ANGLE_ON.Checked += new RoutedEventHandler(this.Selected_SNAP_ON);
+			this.BUTTON_OFF.Checked += new RoutedEventHandler(this.Selected_BUTTON_OFF);
+			this.BUTTON_ON.Checked += new RoutedEventHandler(this.Selected_BUTTON_ON);
+			this.CN.Checked += this.Language_Selected;
+			this.DE.Checked += this.Language_Selected;
+			this.EN.Checked += this.Language_Selected;
+			this.ES.Checked += this.Language_Selected;
+			this.JA.Checked += this.Language_Selected;
+			this.KO.Checked += this.Language_Selected;
+			this.PT.Checked += this.Language_Selected;
+			this.RU.Checked += this.Language_Selected;
+			this.TW.Checked += this.Language_Selected;
+		}
+		public void ShowPage_DPI()
+		{
+			this.PagePerformance.Visibility = Visibility.Visible;
+			this.PageKeyAssignment.Visibility = Visibility.Hidden;
+			this.PageLighting.Visibility = Visibility.Hidden;
+			// The single-axis panel is shown unless IDP is checked; an unset (null) state counts
+			// as linked axes.
+			if (this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+			{
+				this.DPI_DEP.Visibility = Visibility.Hidden;
+				this.DPI_IDP.Visibility = Visibility.Visible;
+			}
+			else
+			{
+				this.DPI_DEP.Visibility = Visibility.Visible;
+				this.DPI_IDP.Visibility = Visibility.Hidden;
+			}
+			if (this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+			{
+				this.SNIPER_DPI.Visibility = Visibility.Hidden;
+				this.SNIPER_XYDPI.Visibility = Visibility.Visible;
+			}
+			else
+			{
+				this.SNIPER_DPI.Visibility = Visibility.Visible;
+				this.SNIPER_XYDPI.Visibility = Visibility.Hidden;
+			}
+		}
+		public void ShowSelectedDpiLevel(int nDpi)
+		{
+			// nDpi is zero-based; values outside 0 to 3 leave the current selection alone.
+			switch (nDpi)
+			{
+				case 0:
+					this.DPI1.IsChecked = new bool?(true);
+					return;
+				case 1:
+					this.DPI2.IsChecked = new bool?(true);
+					return;
+				case 2:
+					this.DPI3.IsChecked = new bool?(true);
+					return;
+				case 3:
+					this.DPI4.IsChecked = new bool?(true);
+					return;
+				default:
+					return;
+			}
+		}
+		public void ShowDpiSlider()
+		{
+			// Bit 7 of DPIOnOff picks separate X/Y values, bit 6 does the same for precision mode,
+			// and bits 0 to 3 enable levels 1 to 4.
+			if ((ProfileData.DPIOnOff & 128) == 0)
+			{
+				this.DPI1_SLIDER.Value = (double)ProfileData.DPI1XY;
+				this.DPI2_SLIDER.Value = (double)ProfileData.DPI2XY;
+				this.DPI3_SLIDER.Value = (double)ProfileData.DPI3XY;
+				this.DPI4_SLIDER.Value = (double)ProfileData.DPI4XY;
+				return;
+			}
+			this.DPI1_SLIDERX.Value = (double)ProfileData.DPI1X;
+			this.DPI1_SLIDERY.Value = (double)ProfileData.DPI1Y;
+			this.DPI2_SLIDERX.Value = (double)ProfileData.DPI2X;
+			this.DPI2_SLIDERY.Value = (double)ProfileData.DPI2Y;
+			this.DPI3_SLIDERX.Value = (double)ProfileData.DPI3X;
+			this.DPI3_SLIDERY.Value = (double)ProfileData.DPI3Y;
+			this.DPI4_SLIDERX.Value = (double)ProfileData.DPI4X;
+			this.DPI4_SLIDERY.Value = (double)ProfileData.DPI4Y;
+		}
+		public void ShowSniperDpiSlider()
+		{
+			if ((ProfileData.DPIOnOff & 64) == 0)
+			{
+				// In linked mode Y is copied from X before the linked value is shown, so switching
+				// back to separate axes starts with equal values.
+				ProfileData.SniperDPIY = ProfileData.SniperDPIX;
+				this.SNIPER_SLIDERXY.Value = (double)ProfileData.SniperDPIXY;
+				return;
+			}
+			this.SNIPER_SLIDERX.Value = (double)ProfileData.SniperDPIX;
+			this.SNIPER_SLIDERY.Value = (double)ProfileData.SniperDPIY;
+		}
+		private void DPI1_Enabled(bool bEnable)
+		{
+			this.DPI1.IsEnabled = bEnable;
+			this.DPI1_SLIDER.IsEnabled = bEnable;
+			this.DPI1_SLIDERX.IsEnabled = bEnable;
+			this.DPI1_SLIDERY.IsEnabled = bEnable;
+			this.DPI1_XY_X.IsEnabled = bEnable;
+			this.DPI1_XY_Y.IsEnabled = bEnable;
+			this.DPI1_X.IsEnabled = bEnable;
+			this.DPI1_Y.IsEnabled = bEnable;
+		}
+		private void DPI2_Enabled(bool bEnable)
+		{
+			this.DPI2.IsEnabled = bEnable;
+			this.DPI2_SLIDER.IsEnabled = bEnable;
+			this.DPI2_SLIDERX.IsEnabled = bEnable;
+			this.DPI2_SLIDERY.IsEnabled = bEnable;
+			this.DPI2_XY_X.IsEnabled = bEnable;
+			this.DPI2_XY_Y.IsEnabled = bEnable;
+			this.DPI2_X.IsEnabled = bEnable;
+			this.DPI2_Y.IsEnabled = bEnable;
+		}
+		private void DPI3_Enabled(bool bEnable)
+		{
+			this.DPI3.IsEnabled = bEnable;
+			this.DPI3_SLIDER.IsEnabled = bEnable;
+			this.DPI3_SLIDERX.IsEnabled = bEnable;
+			this.DPI3_SLIDERY.IsEnabled = bEnable;
+			this.DPI3_XY_X.IsEnabled = bEnable;
+			this.DPI3_XY_Y.IsEnabled = bEnable;
+			this.DPI3_X.IsEnabled = bEnable;
+			this.DPI3_Y.IsEnabled = bEnable;
+		}
+		private void DPI4_Enabled(bool bEnable)
+		{
+			this.DPI4.IsEnabled = bEnable;
+			this.DPI4_SLIDER.IsEnabled = bEnable;
+			this.DPI4_SLIDERX.IsEnabled = bEnable;
+			this.DPI4_SLIDERY.IsEnabled = bEnable;
+			this.DPI4_XY_X.IsEnabled = bEnable;
+			this.DPI4_XY_Y.IsEnabled = bEnable;
+			this.DPI4_X.IsEnabled = bEnable;
+			this.DPI4_Y.IsEnabled = bEnable;
+		}
+		public void UpdateUIPage_DPI()
+		{
+			// DPI_Level is one-based in the profile while the selector is zero-based; a stored 2
+			// selects DPI2.
+			this.ShowSelectedDpiLevel((int)(ProfileData.DPI_Level - 1));
+			this.ShowDpiSlider();
+			if ((ProfileData.DPIOnOff & 128) == 0)
+			{
+				this.IDP.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.IDP.IsChecked = new bool?(true);
+			}
+			this.ShowSniperDpiSlider();
+			if ((ProfileData.DPIOnOff & 64) == 0)
+			{
+				this.SNIPER_IDP.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.SNIPER_IDP.IsChecked = new bool?(true);
+			}
+			if ((ProfileData.DPIOnOff & 1) == 0)
+			{
+				this.DPTL1.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.DPTL1.IsChecked = new bool?(true);
+			}
+			if ((ProfileData.DPIOnOff & 2) == 0)
+			{
+				this.DPTL2.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.DPTL2.IsChecked = new bool?(true);
+			}
+			if ((ProfileData.DPIOnOff & 4) == 0)
+			{
+				this.DPTL3.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.DPTL3.IsChecked = new bool?(true);
+			}
+			if ((ProfileData.DPIOnOff & 8) == 0)
+			{
+				this.DPTL4.IsChecked = new bool?(false);
+			}
+			else
+			{
+				this.DPTL4.IsChecked = new bool?(true);
+			}
+			if (!ProfileData.AngleSnapOn)
+			{
+				this.ANGLE_OFF.IsChecked = new bool?(true);
+			}
+			else
+			{
+				this.ANGLE_ON.IsChecked = new bool?(true);
+			}
+			// Lift-off 0 is high and 1 is middle; every other value shows low.
+			switch (ProfileData.CurrentLiftcutoff)
+			{
+				case 0:
+					this.HIGH.IsChecked = new bool?(true);
+					break;
+				case 1:
+					this.MIDDLE.IsChecked = new bool?(true);
+					break;
+				default:
+					this.LOW.IsChecked = new bool?(true);
+					break;
+			}
+			// The handler is removed while the list is set from the profile so that loading does
+			// not count as a user pick; an index beyond the list falls back to the first pad.
+			this.PadLIST.SelectionChanged -= new System.Windows.Controls.SelectionChangedEventHandler(this.MousePad_Selected);
+			if (ProfileData.MousePad_Number >= this.PadLIST.Items.Count)
+			{
+				this.PadLIST.SelectedIndex = 0;
+			}
+			else
+			{
+				this.PadLIST.SelectedIndex = ProfileData.MousePad_Number;
+			}
+			this.PadLIST.SelectionChanged += this.MousePad_Selected;
+		}
+
+		public void DpiEdit_TextChanged(object sender)
+		{
+			if (this.m_Memory == null || this.IDP == null)
+			{
+				return;
+			}
+			System.Windows.Controls.TextBox textBox = sender as System.Windows.Controls.TextBox;
+			// Stored values are in steps of 50, so typing 1600 stores 32 and 1625 also stores 32.
+			// Convert.ToInt16 throws on non-numeric text or values beyond 32767.
+			int num = System.Convert.ToInt16(textBox.Text) / 50;
+			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+			{
+				ProfileData.SniperDPIX = num;
+			}
+			else
+			{
+				if (textBox.Name == "SNIPER_Y" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+				{
+					ProfileData.SniperDPIY = num;
+				}
+				else
+				{
+					// A text box updates the profile only in the axis mode it belongs to, so edits
+					// to hidden boxes are ignored.
+					if ((textBox.Name == "SNIPER_XY_Y" || textBox.Name == "SNIPER_XY_X") && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == false & this.SNIPER_IDP.IsChecked.HasValue)
+					{
+						ProfileData.SniperDPIXY = num;
+					}
+					else
+					{
+						if (textBox.Name == "DPI1_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+						{
+							ProfileData.DPI1X = num;
+							this.InformCpiChanged(this.DPI1_SLIDERX);
+						}
+						else
+						{
+							if (textBox.Name == "DPI1_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+							{
+								ProfileData.DPI1Y = num;
+								this.InformCpiChanged(this.DPI1_SLIDERY);
+							}
+							else
+							{
+								if ((textBox.Name == "DPI1_XY_X" || textBox.Name == "DPI1_XY_Y") && !this.IDP.IsChecked.Value)
+								{
+									ProfileData.DPI1XY = num;
+									this.InformCpiChanged(this.DPI1_SLIDER);
+								}
+								else
+								{
+									if (textBox.Name == "DPI2_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+									{
+										ProfileData.DPI2X = num;
+										this.InformCpiChanged(this.DPI2_SLIDERX);
+									}
+									else
+									{
+										if (textBox.Name == "DPI2_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+										{
+											ProfileData.DPI2Y = num;
+											this.InformCpiChanged(this.DPI2_SLIDERY);
+										}
+										else
+										{
+											if ((textBox.Name == "DPI2_XY_X" || textBox.Name == "DPI2_XY_Y") && !this.IDP.IsChecked.Value)
+											{
+												ProfileData.DPI2XY = num;
+												this.InformCpiChanged(this.DPI2_SLIDER);
+											}
+											else
+											{
+												if (textBox.Name == "DPI3_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+												{
+													ProfileData.DPI3X = num;
+													this.InformCpiChanged(this.DPI3_SLIDERX);
+												}
+												else
+												{
+													if (textBox.Name == "DPI3_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+													{
+														ProfileData.DPI3Y = num;
+														this.InformCpiChanged(this.DPI3_SLIDERY);
+													}
+													else
+													{
+														if ((textBox.Name == "DPI3_XY_X" || textBox.Name == "DPI3_XY_Y") && !this.IDP.IsChecked.Value)
+														{
+															ProfileData.DPI3XY = num;
+															this.InformCpiChanged(this.DPI3_SLIDER);
+														}
+														else
+														{
+															if (textBox.Name == "DPI4_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+															{
+																ProfileData.DPI4X = num;
+																this.InformCpiChanged(this.DPI4_SLIDERX);
+															}
+															else
+															{
+																if (textBox.Name == "DPI4_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+																{
+																	ProfileData.DPI4Y = num;
+																	this.InformCpiChanged(this.DPI4_SLIDERY);
+																}
+																else
+																{
+																	if ((textBox.Name == "DPI4_XY_X" || textBox.Name == "DPI4_XY_Y") && !this.IDP.IsChecked.Value)
+																	{
+																		ProfileData.DPI4XY = num;
+																		this.InformCpiChanged(this.DPI4_SLIDER);
+																	}
+																}
+															}
+														}
+													}
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+			// The page is redrawn from the profile afterwards, so the sliders show the value
+			// rounded down to a multiple of 50.
+			this.UpdateUIPage_DPI();
+		}
+		private void Dispatch_DPIChanged(byte byDpi)
+		{
+			switch (byDpi)
+			{
+				case 0:
+					this.DPI1.IsChecked = new bool?(true);
+					this.LBTN_DPI1.IsChecked = new bool?(true);
+					break;
+				case 1:
+					this.DPI2.IsChecked = new bool?(true);
+					this.LBTN_DPI2.IsChecked = new bool?(true);
+					break;
+				case 2:
+					this.DPI3.IsChecked = new bool?(true);
+					this.LBTN_DPI3.IsChecked = new bool?(true);
+					break;
+				case 3:
+					this.DPI4.IsChecked = new bool?(true);
+					this.LBTN_DPI4.IsChecked = new bool?(true);
+					break;
+			}
+			// The profile keeps the one-based level; clearing IsModified marks this change as
+			// coming from the device.
+			ProfileData.DPI_Level = (byte)(byDpi + 1);
+			this.m_Memory.IsModified = false;
+		}
+
+		public void Dispatch_Caibration(byte action)
+		{
+			switch (action)
+			{
+				case 0:
+					if (this.m_DlgCali != null)
+					{
+						this.m_DlgCali.Calibrated_Start();
+					}
+					break;
+				case 1:
+					if (this.m_DlgCali != null)
+					{
+						this.m_DlgCali.Calibrated_Success();
+					}
+					break;
+				case 2:
+					if (this.m_DlgCali != null)
+					{
+						this.m_DlgCali.Calibrated_Fail();
+					}
+					break;
+			}
+		}
+
+		public void Dispatch_LockDPI(byte action, byte Level)
+		{
+			switch (action)
+			{
+				case 0:
+					// Both actions write 64 | Level to byte 24; they differ only in bit 5 of byte
+					// 23, cleared by 0 and set by 1.
+					this.m_Memory.Profile[23] &= 223;
+					this.m_Memory.Profile[24] = (byte)(64 | Level);
+					this.UpdateUIPage_KEY();
+					break;
+				case 1:
+					this.m_Memory.Profile[23] |= 32;
+					this.m_Memory.Profile[24] = (byte)(64 | Level);
+					this.UpdateUIPage_KEY();
+					break;
+			}
+		}
+
+		public bool IsMoreThanOnePad()
+		{
+			bool result;
+			if (this.PadLIST.Items.Count > 1)
+			{
+				Application.Current.Resources["MousePadSel_N"] = Application.Current.Resources["ComboBox175x25HaveItems_N"];
+				Application.Current.Resources["MousePadSel_O"] = Application.Current.Resources["ComboBox175x25HaveItems_O"];
+				result = true;
+			}
+			else
+			{
+				Application.Current.Resources["MousePadSel_N"] = Application.Current.Resources["ComboBox175x25NoItem_N"];
+				Application.Current.Resources["MousePadSel_O"] = Application.Current.Resources["ComboBox175x25NoItem_O"];
+				result = false;
+			}
+			// Calibration can be closed only when the list holds more pads than the defaults,
+			// meaning at least one pad was calibrated by the user.
+			if (this.PadLIST.Items.Count > Project.DefaultMousePads.Length)
+			{
+				this.CLOSE_CALIBRATION.IsEnabled = true;
+				return true;
+			}
+			this.CLOSE_CALIBRATION.IsEnabled = false;
+			return result;
+		}
+		public bool writeCalibratedData(int idx, byte[] parms)
+		{
+			bool result;
+			// Exactly nine bytes are needed; only the first eight are stored, as four pairs of
+			// pixel threshold and minimum SQUAL.
+			if (parms.Length != 9)
+			{
+				result = false;
+			}
+			else
+			{
+				// Setting the pad index and turning on lift detection happen together with the
+				// thresholds, so the pad choice and its values stay in step.
+				ProfileData.LiftDetection = 1;
+				ProfileData.MousePad_Number = idx;
+				ProfileData.PixelThresholdDefault = parms[0];
+				ProfileData.MinSQUALRunDefault = parms[1];
+				ProfileData.PixelThreshold1 = parms[2];
+				ProfileData.MinSQUALRun1 = parms[3];
+				ProfileData.PixelThreshold2 = parms[4];
+				ProfileData.MinSQUALRun2 = parms[5];
+				ProfileData.PixelThreshold3 = parms[6];
+				ProfileData.MinSQUALRun3 = parms[7];
+				result = true;
+			}
+			return result;
+		}
+		#region Maintain Methods
+
+		public void ResetToDefault()
+		{
+			// The tick is stopped while the 2048-byte profile is overwritten and written to the
+			// device, and it is restarted only after the write.
+			this.m_SystemTick.Stop();
+			byte profileNum = ProfileData.ProfileNum;
+			// Each of the profiles 0 to 2 has its own default image; any other profile number
+			// leaves the data as it is, but still clears the links and writes.
+			switch (profileNum)
+			{
+				case 0:
+					for (int i = 0; 2048 > i; i++)
+					{
+						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default[i];
+					}
+					break;
+				case 1:
+					for (int i = 0; 2048 > i; i++)
+					{
+						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default2[i];
+					}
+					break;
+				case 2:
+					for (int i = 0; 2048 > i; i++)
+					{
+						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default3[i];
+					}
+					break;
+			}
+			// Picture and program links are not part of the default image, so they are cleared by
+			// hand.
+			this.m_Memory.Picture = null;
+			this.m_Memory.LinkProgram1 = null;
+			this.m_Memory.LinkProgram2 = null;
+			this.m_Memory.LinkProgram3 = null;
+			this.updateUIStatus();
+			ProfileData.UpdateAllStatus(false);
+			API.WriteOnebyteProfile();
+			this.m_SystemTick.Start();
+		}
+		public void InitialLanguageSetting()
+		{
+			bool flag = this.language.selectingLanguage();
+			this.selectingFontFamily(this.language.getSelectedFont());
+			// When no language was chosen, the default is loaded and no language button is
+			// checked.
+			if (!flag)
+			{
+				this.language.loadDefaultLanguage();
+				return;
+			}
+			// Index 2 has no case and is shown as English through the default branch, like any
+			// unknown index.
+			switch (this.language.getSelectedLanguageIndex())
+			{
+				case 0:
+					this.CN.IsChecked = new bool?(true);
+					break;
+				case 1:
+					this.DE.IsChecked = new bool?(true);
+					break;
+				case 3:
+					this.ES.IsChecked = new bool?(true);
+					break;
+				case 4:
+					this.JA.IsChecked = new bool?(true);
+					break;
+				case 5:
+					this.KO.IsChecked = new bool?(true);
+					break;
+				case 6:
+					this.PT.IsChecked = new bool?(true);
+					break;
+				case 7:
+					this.RU.IsChecked = new bool?(true);
+					break;
+				case 8:
+					this.TW.IsChecked = new bool?(true);
+					break;
+				default:
+					this.EN.IsChecked = new bool?(true);
+					break;
+			}
+			this.UITranslatedByLanguage();
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,465 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Runtime.InteropServices;
+using System.Diagnostics;
+using Microsoft.Win32;
+using System.Windows.Threading;
+using System.Collections;
+using System.Threading;
+using System.Windows.Forms;
+using System.IO.Ports;
+using System.Security.RightsManagement;
+using System.Windows.Media.TextFormatting;
+using System.Runtime.Remoting.Messaging;
+using System.Net.NetworkInformation;
+using Microsoft.Win32.TaskScheduler;
+
+namespace BraviRo
+{
+    /// <summary>
+    /// MainWindow.xaml 的互動邏輯
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        [DllImport("shell32.dll", CharSet = CharSet.Auto)]
+        public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, uint cbFileInfo, uint uFlags);
+
+        public struct SHFILEINFO
+        {
+            public IntPtr hIcon;
+            public IntPtr iIcon;
+            public uint dwAttributes;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+            public string szDisplayName;
+            [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 80)]
+            public string szTypeName;
+        };
+
+        public const uint SHGFI_ICON = 0x000000100;     // get icon 
+        public const uint SHGFI_LARGEICON = 0x000000000;     // get large icon
+        public const uint SHGFI_SMALLICON = 0x000000001;     // get small icon
+
+
+        [DllImport("gdi32.dll", EntryPoint = "DeleteObject", SetLastError = true)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+
+        [DllImport("gdi32", EntryPoint = "AddFontResource")]
+        public static extern int AddFontResourceA(string lpFileName);
+
+        [DllImport("gdi32", EntryPoint = "RemoveFontResource")]
+        public static extern int RemoveFontResourceA(string lpFileName);
+
+        [DllImport("wininet.dll", EntryPoint = "InternetGetConnectedState")]
+        public static extern Boolean InternetGetConnectedState(out Int32 conState, Int32 reder);
+
+        private System.Windows.Threading.DispatcherTimer LinkToProgram;
+        private Languages language;
+
+
+        [DllImport("user32.dll", ExactSpelling = true, CharSet = CharSet.Auto)]
+        static extern IntPtr GetForegroundWindow();
+
+        
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        static extern int GetWindowThreadProcessId(IntPtr handle, out int processId);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("User32.dll")]
+        public static extern long SendMessage(IntPtr hWnd, uint Msg, uint wParam, uint lParam);
+
+        [DllImport("User32.dll")]
+        public static extern long PostMessage(IntPtr hWnd, uint Msg, uint wParam, uint lParam);
+
+
+        [DllImport("gdi32.dll")]
+        internal static extern uint GetPixel(IntPtr hdc, int nXPos, int nYPos);
+
+        [DllImport("user32.dll")]
+        internal static extern IntPtr GetWindowDC(IntPtr hWnd);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DPtoLP(IntPtr hdc, [In, Out] System.Windows.Point[] lpPoints, int nCount);
+
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetDCEx(IntPtr hWnd, IntPtr hrgnClip, DeviceContextValues flags);
+
+
+        [DllImport("user32")]
+        internal static extern IntPtr GetDC(IntPtr hWnd);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        static extern IntPtr GetDesktopWindow();
+
+        [DllImport("User32")]
+        static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+
+
+
+        [DllImport("user32.dll")]
+        static extern bool GetCursorPos(ref System.Windows.Point lpPoint);
+
+        
+
+        [DllImport("gdi32.dll", ExactSpelling = true, CharSet = CharSet.Auto, SetLastError = true)]
+        public static extern int BitBlt(IntPtr hDC, int x, int y, int nWidth, int nHeight, IntPtr hSrcDC,
+            int xSrc, int ySrc, int dwRop);
+        internal static System.Collections.ArrayList[] DeviceList;
+
+        public System.Windows.FrameworkElement m_draggedSource;
+        private DlgCalibration m_DlgCali;
+
+        private volatile int gs_cpiValue;
+        public int m_nLEDDpi;
+        public LedColorSequnce LedDpi1SequnceR, LedDpi2SequnceR, LedDpi3SequnceR, LedDpi4SequnceR, LedLogoSequnceR;
+        public LedColorSequnce LedDpi1SequnceB, LedDpi2SequnceB, LedDpi3SequnceB, LedDpi4SequnceB, LedLogoSequnceB;
+        private Style m_DisableStyle;
+        private Style m_EnableStyle;
+
+
+        private int g_PixelsStride;
+        private byte[] ColorPickerPixels;
+        private System.Windows.Media.Color C;
+
+        private Thread Link;
+        private DispatcherTimer m_SystemTick;
+        private DispatcherTimer ListDevice;
+        private string OLDDevice;
+
+        private MacroMemory m_MacroMemory;
+
+        public static string strCurrentMacroGroupName { get; set; }
+
+        public bool bIsLockDevice { get; set; }
+        public static IntPtr m_hWnd;
+        public int m_nConnected;
+        public  int m_nConnectedBefore;
+
+        internal bool IsDeviceConnected()
+        {
+            
+            // While the device is locked, detection reports not connected without touching the
+            // device list or showing any dialog.
+            if (bIsLockDevice)
+                return false;
+            DeviceList = API.ListDevice(ref DeviceCount);
+            // Only the first list is checked for emptiness; the code treats an empty first list as
+            // no device attached.
+            if (DeviceList[0].Count <= 0)
+            {
+                NoDeviceConnected();
+                return false;
+            }
+            else
+            {
+                // Index 0 is always selected, so with several devices attached only the first one
+                // listed is used.
+                API.SetUseDevice(0);
+
+                // Any difference from the bundled version triggers an upgrade, including a device
+                // firmware newer than the bundled one. Convert.ToInt32 throws if the listed value
+                // is not numeric.
+                if (Project.newFwVersion != Convert.ToInt32(DeviceList[4][0]))//判斷是否為最新韌體版本       
+                {
+                    // Overwrites log.txt in the current working directory on every upgrade
+                    // attempt, so only the last entry is kept.
+                    File.WriteAllText(System.Environment.CurrentDirectory + "\\log.txt", "isNewerFirmwareVersionExist");
+                    
+                    // Forced close Window and open firmware Upgrade Window
+                    while (OwnedWindows.Count > 0)
+                        OwnedWindows[0].Close();
+                    
+                    // OLDDevice is cleared and the thread waits three seconds on both paths, so
+                    // the result only decides what the caller sees.
+                    if (UpgradingFirmware() == false)
+                    {
+                        OLDDevice = "";
+                        Thread.Sleep(3000);
+                        return false;
+                    }
+                    OLDDevice = "";
+                    Thread.Sleep(3000);
+                    return true;
+                }
+                // The profile is read only for firmware that matches; after an upgrade the method
+                // returns before loading any settings.
+                API.ReadProfile(3);
+                loadProfileAndSettings(-1, false);
+                // The link timer is started only on the up-to-date path.
+                LinkToProgram.Start();
+                return true;
+            }
+        }
+
+        public void DeviceConnected()
+        {
+            if (IsDeviceConnected())
+            {
+                // Hides any other open dialog before showing the main window, so only one window
+                // stays visible after reconnection.
+                if (m_CurrentDiloag != null && m_CurrentDiloag != this)
+                    m_CurrentDiloag.Hide();
+                Show();
+            }
+        }
+
+
+        public bool NoDeviceConnected()
+        {
+            // Moves the app to the tray before warning, so the warning stays reachable while no
+            // device is present.
+            ShowInSystemTray();
+            string strWarningMsg = language.getTranslatedMsg(41);
+            return ShowWarningDialog(strWarningMsg, true, false);
+        }
+
+
+        public void LoadConfigurationFromDevice(int nProfile, bool bInform = true)
+        {
+            // Only records the profile number; nothing is read from the device here.
+            if (bInform)
+                API.ProfileData.ProfileNum = (byte)nProfile;
+        }
+
+        private bool CheckAndRecoverProfileFromMemoryFailure()
+        {
+            // An all-0xff first 32 bytes is taken as unwritten or failed memory, and the defaults
+            // are restored. A single byte that is not 0xff leaves the memory as is.
+            for (int i = 0; i < 32; i++)
+                if (m_Memory[i] != 0xff)
+                    return false;
+
+            ResetToDefault();
+            return true;
+        }
+
+        public bool WriteConfigurationToDevice(bool bDiscardModifiedValue = true)
+        {
+            // Only modes 0 to 2 are valid; any other mode writes nothing and reports failure.
+            if (m_Memory.Mode < 0 || m_Memory.Mode >= 3)
+                return false;
+            if (m_Memory.IsModified)
+                UpdateToDeviceImmediately(true);
+            return true;
+        }
+
+
+        public bool WritebackConfigurationToDeviceAndFile(bool bDiscardModifiedValue = true)
+        {
+            bool bResult;
+
+            // The file is saved only when the device write succeeds, because && skips saveProfile
+            // after a false result.
+            return WriteConfigurationToDevice(true) &&
+                   saveProfile(Project.ProfileNameByMode[m_Memory.Mode],
+                                ref m_Memory.Profile, out bResult);
+        }
+
+
+
+
+        public int getCurrentSelectedMacro()
+        {
+            try
+            {
+                // Scans from the last item backwards, so if several buttons are checked the
+                // highest index wins. A child that is not a RadioButton throws, and the catch
+                // returns -1.
+                for (int i = MACROLIST.Children.Count - 1; i >= 0; i--)
+                {
+                    if ((MACROLIST.Children[i] as System.Windows.Controls.RadioButton).IsChecked == true)
+                        return i;
+                }
+            }
+            catch (Exception ex)
+            {
+               return -1;
+            }
+            return -1;
+        }
+
+        public string getSelectedMacroName(int i)
+        {
+            try
+            {
+                // Out-of-range indexes, including -1 for no selection, give null, so callers treat
+                // null as nothing selected.
+                if (i >= 0 && i < MACROLIST.Children.Count)
+                    return (MACROLIST.Children[i] as System.Windows.Controls.RadioButton).Content.ToString();
+            }
+            catch (Exception ex)
+            {
+
+            }
+            return null;
+        }
+
+
+
+        public string strCurrentMacroName
+        {
+            get
+            {
+                try
+                {
+                    return getSelectedMacroName(getCurrentSelectedMacro());
+                }
+                catch (Exception ex)
+                {
+                }
+                return null;
+            }
+        }
+
+        public void enableMacroUI()
+        {
+            // Macro actions follow the group list: with the list disabled they are all turned off.
+            // Edit and export are only ever turned off here, never turned on.
+            MCBTN_NEWM.IsEnabled =
+            MCBTN_IMPORT.IsEnabled =
+            MCBTN_DELETE.IsEnabled =
+            MCBTN_COPY.IsEnabled = MACROGRPLIST.IsEnabled;
+            if (MACROGRPLIST.IsEnabled == false)
+            {
+                MCBTN_EDIT.IsEnabled =
+                MCBTN_EXPORT.IsEnabled = false;
+            }
+
+        }
+
+        private void MacroImport_Clicked(object sender, RoutedEventArgs e)
+        {
+            Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
+            ofd.FileName = "";
+            ofd.InitialDirectory = null;
+            ofd.Filter = "Macro File(*.MAC)|*.mac;*.Mac";
+            if (ofd.ShowDialog() == true)
+            {
+                // Import needs an open macro group because the target path is built from it.
+                if (ofd.FileName != string.Empty && strCurrentMacroGroupName != null)
+                {
+                    try
+                    {
+                        // An existing macro with the same file name is overwritten without asking.
+                        File.Copy(ofd.FileName, macroNameToPath(ofd.SafeFileName, false), true);
+                        ListingMacros();
+                    }
+                    catch (SystemException ex)
+                    {
+                        // Catches SystemException, which covers the IO and access errors File.Copy
+                        // raises, so a failed copy shows a warning instead of crashing.
+                        ShowWarningDialog("Fail in Import macro", false, false);
+                    }
+                }
+                else
+                {
+                    ShowWarningDialog("No Selected Item!", false, false);
+                }
+            }
+        }
+
+        private void MacroExport_Clicked(object sender, RoutedEventArgs e)
+        {
+            // Read once, so the name used for the dialog and the source path stays the same while
+            // the dialog is open.
+            string strCurMacroName = strCurrentMacroName;
+            if (strCurMacroName == null)
+            {
+                ShowWarningDialog("No Selected Item!", false, false);
+                return;
+            }
+
+            string strCurMacroFilePath = macroNameToPath(strCurMacroName, true);
+            Microsoft.Win32.SaveFileDialog ofd = new Microsoft.Win32.SaveFileDialog();
+            ofd.FileName = strCurMacroName;
+            ofd.InitialDirectory = null;
+            ofd.Filter = "Macro File(*.MAC)|*.mac;*.Mac";
+
+            if (ofd.ShowDialog() == true)
+            {
+                if (ofd.FileName != string.Empty && strCurrentMacroGroupName != null)
+                {
+                    try
+                    {
+                        // Overwrites the chosen target if it exists; the save dialog is what asks
+                        // the user to confirm that.
+                        File.Copy(strCurMacroFilePath, ofd.FileName, true);
+                    }
+                    catch (SystemException ex)
+                    {
+                        ShowWarningDialog("Fail in export the selected profile.", false, false);
+                    }
+                }
+                else
+                {
+                    ShowWarningDialog("No Selected Item!", false, false);
+                }
+            }
+        }
+
+
+        private void NewGroup_Clicked(object sender, RoutedEventArgs e)
+        {
+            DlgNewMacro macroGroupsDialog = new DlgNewMacro();
+            macroGroupsDialog.setSelectedLanguage(language);
+            bool? oRes = ShowDialog(macroGroupsDialog);
+            if (oRes == true)
+            {
+                createNewMacroGroup(macroGroupsDialog.strMacroGroupName);
+            }
+            macroGroupsDialog = null;
+        }
+
+        private void NewMacro_Clicked(object sender, RoutedEventArgs e)
+        {
+            // Macorpage is cleared while the editor is open and set back afterwards, even when the
+            // editor is cancelled.
+            Project.Macorpage = false;
+            DlgMacroEdit macroDialog = new DlgMacroEdit();
+            macroDialog.setSelectedLanguage(language);
+            macroDialog.IsCreateNew = true;
+            // A free .mac file name is given up front, so a new macro does not collide with an
+            // existing file.
+            macroDialog.strMacroName = getNewFileName(string.Empty, ".mac", false);
+            bool? oRes = ShowDialog(macroDialog);
+            if (oRes == true)
+            {
+                // Only confirmed macros are added to the list; a cancelled dialog leaves the list
+                // as it was.
+                MACROLIST.Children.Add(createMacroItem(macroDialog.strMacroName));
+            }
+            macroDialog = null;
+            Project.Macorpage = true;
+        }
+
+
+        public static System.Windows.Window m_CurrentDiloag;
+        private bool CloseFWWindowFlag;
+        private bool FWUpdateDone;
+        public static Memory m_Memory;
+
+        private int DeviceCount;
+        private Process[] allProcesses;
+        private static Mutex m_Mutex;
+
+        [DllImport("user32.dll")]
+        private static extern bool ShowWindowAsync(IntPtr hWnd, int nCmdShow);
+        private const int SW_RESTORE = 9;
+        private const int SW_SHOWNORMAL = 1;
+    }
+
+}
