@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using API;
+using static BraviRo.API;
+using System.Windows.Controls;
 
 namespace BraviRo
 {
@@ -621,9 +622,10 @@ namespace BraviRo
 				return;
 			}
 			System.Windows.Controls.TextBox textBox = sender as System.Windows.Controls.TextBox;
-			// Stored values are in steps of 50, so typing 1600 stores 32 and 1625 also stores 32.
+			// The typed DPI is stored as it is; the profile keeps it in steps of 50, so typing 1625
+			// stores 1625, the profile keeps 1600, and the redraw below shows 1600.
 			// Convert.ToInt16 throws on non-numeric text or values beyond 32767.
-			int num = System.Convert.ToInt16(textBox.Text) / 50;
+			int num = System.Convert.ToInt16(textBox.Text);
 			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
 			{
 				ProfileData.SniperDPIX = num;
@@ -867,6 +869,268 @@ namespace BraviRo
 			}
 			return result;
 		}
+		#region Performance Page
+		// The calibrated surfaces; PadLIST shows them after the default pads.
+		private MousePadFile m_MousePads;
+
+		// Each level's check box turns the level on or off: its controls and its DPIOnOff bit
+		// (bits 0 to 3 for levels 1 to 4).
+		private void DPI1_Enabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI1_Enabled(true);
+			ProfileData.DPIOnOff |= 1;
+		}
+		private void DPI1_Disabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI1_Enabled(false);
+			ProfileData.DPIOnOff &= 0xFE;
+		}
+		private void DPI2_Enabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI2_Enabled(true);
+			ProfileData.DPIOnOff |= 2;
+		}
+		private void DPI2_Disabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI2_Enabled(false);
+			ProfileData.DPIOnOff &= 0xFD;
+		}
+		private void DPI3_Enabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI3_Enabled(true);
+			ProfileData.DPIOnOff |= 4;
+		}
+		private void DPI3_Disabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI3_Enabled(false);
+			ProfileData.DPIOnOff &= 0xFB;
+		}
+		private void DPI4_Enabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI4_Enabled(true);
+			ProfileData.DPIOnOff |= 8;
+		}
+		private void DPI4_Disabled(object sender, RoutedEventArgs e)
+		{
+			this.DPI4_Enabled(false);
+			ProfileData.DPIOnOff &= 0xF7;
+		}
+
+		// IDP sets bit 7 of DPIOnOff (separate X/Y) and shows the matching panel and sliders; only
+		// the panels are switched, not the page.
+		private void SwapToDpiIndependent(object sender, RoutedEventArgs e)
+		{
+			ProfileData.DPIOnOff |= 128;
+			this.DPI_DEP.Visibility = Visibility.Hidden;
+			this.DPI_IDP.Visibility = Visibility.Visible;
+			this.ShowDpiSlider();
+		}
+		private void SwapToDpiDependent(object sender, RoutedEventArgs e)
+		{
+			ProfileData.DPIOnOff &= 0x7F;
+			this.DPI_DEP.Visibility = Visibility.Visible;
+			this.DPI_IDP.Visibility = Visibility.Hidden;
+			this.ShowDpiSlider();
+		}
+		// SNIPER_IDP does the same with bit 6 for the sniper DPI.
+		private void SwapToSniperIndependent(object sender, RoutedEventArgs e)
+		{
+			ProfileData.DPIOnOff |= 64;
+			this.SNIPER_DPI.Visibility = Visibility.Hidden;
+			this.SNIPER_XYDPI.Visibility = Visibility.Visible;
+			this.ShowSniperDpiSlider();
+		}
+		private void SwapToSniperDependent(object sender, RoutedEventArgs e)
+		{
+			ProfileData.DPIOnOff &= 0xBF;
+			this.SNIPER_DPI.Visibility = Visibility.Visible;
+			this.SNIPER_XYDPI.Visibility = Visibility.Hidden;
+			this.ShowSniperDpiSlider();
+		}
+
+		// Lift-off distance: 2 low, 1 middle, 0 high.
+		private void Selected_DoF_LOW(object sender, RoutedEventArgs e)
+		{
+			ProfileData.CurrentLiftcutoff = 2;
+		}
+		private void Selected_DoF_MIDDLE(object sender, RoutedEventArgs e)
+		{
+			ProfileData.CurrentLiftcutoff = 1;
+		}
+		private void Selected_DoF_HIGH(object sender, RoutedEventArgs e)
+		{
+			ProfileData.CurrentLiftcutoff = 0;
+		}
+
+		private void Selected_SNAP_OFF(object sender, RoutedEventArgs e)
+		{
+			ProfileData.AngleSnapOn = false;
+		}
+		private void Selected_SNAP_ON(object sender, RoutedEventArgs e)
+		{
+			ProfileData.AngleSnapOn = true;
+		}
+
+		/// <summary>
+		/// Turns the DPI button off: bit 7 of B7's first byte is set, and BTNFDPI is shown as
+		/// ShowKeyFunction shows it. ShowKeyFunction checks this radio itself, so B7 is written
+		/// only when it does not read as off yet.
+		/// </summary>
+		private void Selected_BUTTON_OFF(object sender, RoutedEventArgs e)
+		{
+			byte[] code = ProfileData.B7;
+			if (code[0] < 128)
+			{
+				code[0] |= 128;
+				ProfileData.B7 = code;
+			}
+			this.BTNFDPI.IsEnabled = false;
+			this.BTNFDPI_OFF.Visibility = Visibility.Visible;
+		}
+		/// <summary>
+		/// Turns the DPI button on: bit 7 of B7's first byte is cleared when it reads as off
+		/// (128 to 254; 255 already reads as on and is kept).
+		/// </summary>
+		private void Selected_BUTTON_ON(object sender, RoutedEventArgs e)
+		{
+			byte[] code = ProfileData.B7;
+			if (code[0] >= 128 && code[0] != 255)
+			{
+				code[0] &= 127;
+				ProfileData.B7 = code;
+			}
+			this.BTNFDPI.IsEnabled = true;
+			this.BTNFDPI_OFF.Visibility = Visibility.Collapsed;
+		}
+
+		/// <summary>
+		/// Applies the picked surface's thresholds: a default pad takes those of the default
+		/// profile image (bytes 9 to 16), a calibrated one the 9 parameters saved with it.
+		/// </summary>
+		private void MousePad_Selected(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+		{
+			int index = this.PadLIST.SelectedIndex;
+			byte[] parms;
+			if (index < Project.DefaultMousePads.Length)
+			{
+				parms = new byte[9];
+				Array.Copy(BraviRo.Properties.Resources.Default, 9, parms, 0, 8);
+			}
+			else
+			{
+				parms = this.m_MousePads.getParms(index - Project.DefaultMousePads.Length);
+			}
+			this.writeCalibratedData(index, parms);
+		}
+
+		/// <summary>
+		/// Keeps the slider's DPI in gs_cpiValue. The profile field is already set;
+		/// m_SystemTick writes it to the mouse.
+		/// </summary>
+		public void InformCpiChanged(System.Windows.Controls.Slider slider)
+		{
+			this.gs_cpiValue = (int)slider.Value;
+		}
+
+		/// <summary>
+		/// Makes the checked level (DPI1-4 here, LBTN_DPI1-4 on the lighting page) the profile's
+		/// current level and checks its twin on the other page. Checking a radio that is already
+		/// checked raises no Checked event, so the twin's call stops there.
+		/// </summary>
+		private void SetTo_DPI(object sender, RoutedEventArgs e)
+		{
+			// Radios checked while the window is being built, before m_Memory exists, are left
+			// alone, as in DpiEdit_TextChanged.
+			if (this.m_Memory == null)
+			{
+				return;
+			}
+			System.Windows.Controls.RadioButton[] levels = { this.DPI1, this.DPI2, this.DPI3, this.DPI4 };
+			System.Windows.Controls.RadioButton[] ledLevels = { this.LBTN_DPI1, this.LBTN_DPI2, this.LBTN_DPI3, this.LBTN_DPI4 };
+			for (int i = 0; i < 4; i++)
+			{
+				if (sender == levels[i] || sender == ledLevels[i])
+				{
+					ProfileData.DPI_Level = (byte)(i + 1);
+					levels[i].IsChecked = true;
+					ledLevels[i].IsChecked = true;
+					return;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A DPI text box's text reaches the profile only when DpiRangeValidationRule accepts it,
+		/// so an out-of-range or non-numeric text changes nothing.
+		/// </summary>
+		private void DpiText_Changed(object sender, System.Windows.Controls.TextChangedEventArgs e)
+		{
+			string text = (sender as System.Windows.Controls.TextBox).Text;
+			if (new DpiRangeValidationRule().Validate(text, System.Globalization.CultureInfo.CurrentCulture).IsValid)
+			{
+				this.DpiEdit_TextChanged(sender);
+			}
+		}
+
+		/// <summary>
+		/// Opens the calibration dialog; a surface calibrated there is saved, added to PadLIST,
+		/// selected and applied.
+		/// </summary>
+		private void Calibration_Clicked(object sender, RoutedEventArgs e)
+		{
+			this.m_DlgCali = new DlgCalibration();
+			this.m_DlgCali.setSelectedLanguage(this.language);
+			// Any value up to 10 gives the dialog's shortest progress time, 22 seconds.
+			this.m_DlgCali.CalibrationDurty = 10;
+			if (this.ShowDialog(this.m_DlgCali) == true)
+			{
+				this.m_MousePads.Add(this.m_DlgCali.SurfaceName, this.m_DlgCali.CaliParms);
+				this.PadLIST.Items.Add(new System.Windows.Controls.ComboBoxItem { Content = this.m_DlgCali.SurfaceName });
+				this.PadLIST.SelectedIndex = this.PadLIST.Items.Count - 1;
+				this.writeCalibratedData(this.PadLIST.SelectedIndex, this.m_DlgCali.CaliParms);
+				this.IsMoreThanOnePad();
+			}
+			this.m_DlgCali = null;
+		}
+
+		/// <summary>
+		/// Removes the selected calibrated surface from its file and PadLIST and selects pad 0;
+		/// the default pads are never removed.
+		/// </summary>
+		private void CloseCalibration_Clicked(object sender, RoutedEventArgs e)
+		{
+			int index = this.PadLIST.SelectedIndex;
+			if (index < Project.DefaultMousePads.Length)
+			{
+				return;
+			}
+			// Pad 0 is selected (and applied) before the surface goes, so the list always has a
+			// selection.
+			this.PadLIST.SelectedIndex = 0;
+			this.m_MousePads.RemoveAt(index - Project.DefaultMousePads.Length);
+			this.PadLIST.Items.RemoveAt(index);
+			this.IsMoreThanOnePad();
+		}
+
+		/// <summary>
+		/// Fills PadLIST with the default pads, then the calibrated surfaces saved in their file.
+		/// </summary>
+		public void loadMousePads()
+		{
+			this.m_MousePads = new MousePadFile();
+			this.m_MousePads.Load();
+			foreach (string name in Project.DefaultMousePads)
+			{
+				this.PadLIST.Items.Add(new System.Windows.Controls.ComboBoxItem { Content = name });
+			}
+			for (int i = 0; i < this.m_MousePads.Count; i++)
+			{
+				this.PadLIST.Items.Add(new System.Windows.Controls.ComboBoxItem { Content = this.m_MousePads.getName(i) });
+			}
+			this.IsMoreThanOnePad();
+		}
+		#endregion
+
 		#region Maintain Methods
 
 		public void ResetToDefault()
@@ -953,6 +1217,101 @@ namespace BraviRo
 					break;
 			}
 			this.UITranslatedByLanguage();
+		}
+		#endregion
+
+		#region Language and font
+		/// <summary>
+		/// One of the nine language buttons was checked; its name gives the language index.
+		/// </summary>
+		private void Language_Selected(object sender, RoutedEventArgs e)
+		{
+			// Same order as Languages: CN 0, DE 1, EN 2, ES 3, JA 4, KO 5, PT 6, RU 7, TW 8.
+			string[] names = { "CN", "DE", "EN", "ES", "JA", "KO", "PT", "RU", "TW" };
+			this.language.selectLanguage(Array.IndexOf(names, ((FrameworkElement)sender).Name));
+			this.selectingFontFamily(this.language.getSelectedFont());
+			this.UITranslatedByLanguage();
+		}
+
+		/// <summary>
+		/// Puts the loaded language on the window: the function names (200-235) and the palette
+		/// buttons showing them, the captions (300-350), then the device buttons' labels.
+		/// </summary>
+		public void UITranslatedByLanguage()
+		{
+			this.BSBTNL.Content = GM62.strFuncButtonL = this.language.getTranslatedMsg(200);
+			this.BSBTNR.Content = GM62.strFuncButtonR = this.language.getTranslatedMsg(201);
+			this.BSBTNM.Content = GM62.strFuncButtonM = this.language.getTranslatedMsg(202);
+			this.BSBTN4.Content = GM62.strFuncButtonX1 = this.language.getTranslatedMsg(203);
+			this.BSBTN5.Content = GM62.strFuncButtonX2 = this.language.getTranslatedMsg(204);
+			this.BSBTNU.Content = GM62.strFuncScrollUp = this.language.getTranslatedMsg(205);
+			this.BSBTND.Content = GM62.strFuncScrollDown = this.language.getTranslatedMsg(206);
+			this.BSDBCLK.Content = GM62.strFuncDoubleClks = this.language.getTranslatedMsg(207);
+			this.BSBTnShortcut.Content = GM62.strFuncHotkey = this.language.getTranslatedMsg(208);
+			this.BSBTNDPI1.Content = GM62.strFuncDpi1 = this.language.getTranslatedMsg(209);
+			this.BSBTNDPI2.Content = GM62.strFuncDpi2 = this.language.getTranslatedMsg(210);
+			this.BSBTNDPI3.Content = GM62.strFuncDpi3 = this.language.getTranslatedMsg(211);
+			this.BSBTNDPI4.Content = GM62.strFuncDpi4 = this.language.getTranslatedMsg(212);
+			this.BSBTNDPIU.Content = GM62.strFuncDpiInc = this.language.getTranslatedMsg(213);
+			this.BSDBTNPID.Content = GM62.strFuncDpiDec = this.language.getTranslatedMsg(214);
+			this.BSDBTNPICYCLE.Content = GM62.strFuncDpiCycle = this.language.getTranslatedMsg(215);
+			this.BSBTnSniper.Content = GM62.strFuncAim = this.language.getTranslatedMsg(216);
+			this.BSBTNMM1.Content = GM62.strFuncMode1 = this.language.getTranslatedMsg(217);
+			this.BSBTNMM2.Content = GM62.strFuncMode2 = this.language.getTranslatedMsg(218);
+			this.BSBTNMM3.Content = GM62.strFuncMode3 = this.language.getTranslatedMsg(219);
+			this.BSBTNMMU.Content = GM62.strFuncModeInc = this.language.getTranslatedMsg(220);
+			this.BSBTNMMD.Content = GM62.strFuncModeDec = this.language.getTranslatedMsg(221);
+			this.BSDBTNMMC.Content = GM62.strFuncModeCycle = this.language.getTranslatedMsg(222);
+			this.BSBTNMODE1.Content = GM62.strFuncIMode1 = this.language.getTranslatedMsg(223);
+			this.BSBTNMODE2.Content = GM62.strFuncIMode2 = this.language.getTranslatedMsg(224);
+			this.BSBTNMODE3.Content = GM62.strFuncIMode3 = this.language.getTranslatedMsg(225);
+			this.BSBTnQLAUNCH.Content = GM62.strFuncLaunch = this.language.getTranslatedMsg(226);
+			this.BSBTNPLAY.Content = GM62.strFuncPlay = this.language.getTranslatedMsg(227);
+			this.BSBTNSTOP.Content = GM62.strFuncStop = this.language.getTranslatedMsg(228);
+			this.BSBTNPREV.Content = GM62.strFuncPrev = this.language.getTranslatedMsg(229);
+			this.BSBTNNEXT.Content = GM62.strFuncNext = this.language.getTranslatedMsg(230);
+			this.BSBTNVOLI.Content = GM62.strFuncVolInc = this.language.getTranslatedMsg(231);
+			this.BSDBTNVOLD.Content = GM62.strFuncVolDec = this.language.getTranslatedMsg(232);
+			this.BSDBTNMUTE.Content = GM62.strFuncMute = this.language.getTranslatedMsg(233);
+			GM62.strFuncMacro = this.language.getTranslatedMsg(234);
+			GM62.strFuncDisabled = this.language.getTranslatedMsg(235);
+
+			// Each call gives its elements the captions numbered from its first number on; the DPI
+			// button's and LED2's controls share 322-332 with their twins in the first call.
+			void caption(int first, params ContentControl[] elements)
+			{
+				for (int i = 0; i < elements.Length; i++)
+				{
+					elements[i].Content = this.language.getTranslatedMsg(first + i);
+				}
+			}
+			caption(300, this.PAGE_KEY, this.PAGE_DPI, this.PAGE_LED, this.BTN_APPLY,
+				this.BTN_RESET, this.KBTN_BS, this.KBTN_AD, this.KBTN_MC, this.MCBTN_NEWM, this.MCBTN_IMPORT,
+				this.MCBTN_DELETE, this.MCBTN_COPY, this.MCBTN_EDIT, this.MCBTN_EXPORT, this.BTN_NEWGROUP,
+				this.BTN_CALIBRATE, this.CLOSE_CALIBRATION, this.IDP, this.SNIPER_IDP, this.LOW, this.MIDDLE,
+				this.HIGH, this.ANGLE_ON, this.ANGLE_OFF, this.LED1_OFF, this.LED1_ON, this.LED1_BREATH,
+				this.LED1_SWIFT, this.LED1_Flow, this.NAME_SPEED1, this.NAME_BRIGHT1, this.BTN_REMOVECOLOR1,
+				this.BTN_RESETCOLOR1, this.LBL_DPILEVELS, this.LBL_SNIPER, this.LBL_LIFTOFF, this.LBL_ANGLE,
+				this.LBL_DPIBUTTON, this.LBL_SURFACE, this.LBL_LED1, this.LBL_LED2, this.LBL_LANGUAGE,
+				this.LBL_MACROGROUP);
+			caption(322, this.BUTTON_ON, this.BUTTON_OFF, this.LED2_OFF, this.LED2_ON,
+				this.LED2_BREATH, this.LED2_SWIFT, this.LED2_Flow, this.NAME_SPEED2, this.NAME_BRIGHT2,
+				this.BTN_REMOVECOLOR2, this.BTN_RESETCOLOR2);
+			// A selected item's new content also shows in the closed list, so the selection stays.
+			caption(343, this.SUBPAGELIST.Items.OfType<ContentControl>().ToArray());
+			caption(350, this.BTNFDPI_OFF);
+
+			this.UpdateUIPage_KEY();
+		}
+
+		/// <summary>
+		/// Makes the named font the window's font and the one the dialogs take from Project.
+		/// </summary>
+		public void selectingFontFamily(string name)
+		{
+			Project.strCurFontName = name;
+			Project.CurFontFamily = new FontFamily(name);
+			this.FontFamily = Project.CurFontFamily;
 		}
 		#endregion
 	}

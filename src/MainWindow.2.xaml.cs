@@ -159,8 +159,8 @@ namespace BraviRo {
                 currentSequence.SetEnabled(nIndex, false); 
                 // The sequence is written back with the flow state and brightness that are current
                 // at this moment, so those values follow the UI as it is now.
-                currentSequence.CopyTo(m_Memory, nLed, bRainbow, LIST.Name, (bool)LED1_Flow.IsChecked,
-                                       (byte)BRIGHT_SLIDER.Value);
+                currentSequence.CopyTo(m_Memory, nLed, bRainbow, LIST.Name, (bool)(LIST == LED2COLOR_SEQ ? LED2_Flow : LED1_Flow).IsChecked,
+                                       (byte)(LIST == LED2COLOR_SEQ ? BRIGHT2_SLIDER : BRIGHT_SLIDER).Value);
                 return;
             }
         }
@@ -175,8 +175,8 @@ namespace BraviRo {
 
             if (currentSequence != null && nIndex >= 0 && nIndex < 10 ) {                
                 currentSequence.SetEnabled(nIndex, true); 
-                currentSequence.CopyTo(m_Memory, nLed, bRainbow, LIST.Name, (bool)LED1_Flow.IsChecked,
-                                        (byte)BRIGHT_SLIDER.Value);
+                currentSequence.CopyTo(m_Memory, nLed, bRainbow, LIST.Name, (bool)(LIST == LED2COLOR_SEQ ? LED2_Flow : LED1_Flow).IsChecked,
+                                        (byte)(LIST == LED2COLOR_SEQ ? BRIGHT2_SLIDER : BRIGHT_SLIDER).Value);
                 return;
             }
         }
@@ -400,7 +400,7 @@ namespace BraviRo {
             BitmapImage bi = new BitmapImage();
             // BitmapImage.UriSource must be in a BeginInit/EndInit block.
             bi.BeginInit();
-            bi.UriSource = new Uri("pack://application:,,/Resources/PageLed/ColorPickPanel.png");
+            bi.UriSource = new Uri("pack://application:,,,/Resources/PageLed/ColorPickPanel.png");
             bi.EndInit();
             // Four bytes per pixel are assumed here, which matches the BGRA order read in
             // pickCurrentPositionPixelColor.
@@ -689,7 +689,7 @@ namespace BraviRo {
 
         private void ResetColor1_Clicked(object sender, RoutedEventArgs e)
         {
-            int nAddressStart = getCurrentDPILEDSequencesAddress();
+            int nAddressStart = getCurrentDPILEDSequencesAddress() - 145 * m_nLEDDpi;
             // This copies 41 default bytes at four offsets 145 apart, so all four levels are reset
             // together, whatever level is selected. For example, when i is 0, it writes
             // nAddressStart, +145, +290 and +435.
@@ -701,18 +701,6 @@ namespace BraviRo {
                 m_Memory[nAddressStart + 435] = Properties.Resources.Default[nAddressStart + 435];
                 nAddressStart++;
             }
-            // After the raw bytes are restored, every cached sequence object is reloaded from
-            // m_Memory. Without this step, the objects would still hold the colours from before
-            // the reset.
-            LedDpi1SequnceB.Copy(m_Memory, 0, false);
-            LedDpi2SequnceB.Copy(m_Memory, 1, false);
-            LedDpi3SequnceB.Copy(m_Memory, 2, false);
-            LedDpi4SequnceB.Copy(m_Memory, 3, false);
-            LedDpi1SequnceR.Copy(m_Memory, 0, true);
-            LedDpi2SequnceR.Copy(m_Memory, 1, true);
-            LedDpi3SequnceR.Copy(m_Memory, 2, true);
-            LedDpi4SequnceR.Copy(m_Memory, 3, true);
-
             for( int pos = 0 ; pos < 30 ; pos++ ) {                
                 // The block is chosen from the checked flow or swift option, not from
                 // m_bLED1Breah. Choosing flow or swift selects the rainbow block set, and any
@@ -727,7 +715,7 @@ namespace BraviRo {
                         case 3 :nAddress = 0x04FB; break;
                     }
 
-                    m_Memory[0x0447+pos] = Properties.Resources.Default[nAddress+pos];
+                    m_Memory[nAddress+pos] = Properties.Resources.Default[nAddress+pos];
                 }
                 else {
                     int nAddress = 0x0429;
@@ -738,9 +726,21 @@ namespace BraviRo {
                         case 3 :nAddress = 0x04DD; break;
                     }
 
-                    m_Memory[0x0429+pos] = Properties.Resources.Default[nAddress+pos];
+                    m_Memory[nAddress+pos] = Properties.Resources.Default[nAddress+pos];
                 }
             }
+
+            // After the raw bytes are restored, every cached sequence object is reloaded from
+            // m_Memory. Without this step, the objects would still hold the colours from before
+            // the reset.
+            LedDpi1SequnceB.Copy(m_Memory, 0, false);
+            LedDpi2SequnceB.Copy(m_Memory, 1, false);
+            LedDpi3SequnceB.Copy(m_Memory, 2, false);
+            LedDpi4SequnceB.Copy(m_Memory, 3, false);
+            LedDpi1SequnceR.Copy(m_Memory, 0, true);
+            LedDpi2SequnceR.Copy(m_Memory, 1, true);
+            LedDpi3SequnceR.Copy(m_Memory, 2, true);
+            LedDpi4SequnceR.Copy(m_Memory, 3, true);
 
             // The swatch list is rebuilt from m_Memory after the reset, so the panel shows the
             // restored default colours.
@@ -766,12 +766,6 @@ namespace BraviRo {
             bool bRainbow;
             LedColorSequnce currSequence = getCurrentSelectedSequence( LED2COLOR_SEQ, out nLed, out bRainbow );
 
-            if( currSequence != null )  {
-                // Index 4 refers to the logo light. The rainbow flag comes from m_bLED2Breah, the
-                // same value getCurrentSelectedSequence used.
-                currSequence.Copy(m_Memory, 4, !m_bLED2Breah);             
-            }
-            
             for( int pos = 0 ; pos < 30 ; pos++ ) {                
                 // The 30 default bytes are restored only for the set the current sequence uses:
                 // rainbow at 0x40B, otherwise 0x3ED.
@@ -783,6 +777,12 @@ namespace BraviRo {
                 }
             }
 
+            if( currSequence != null )  {
+                // Index 4 refers to the logo light. The rainbow flag comes from m_bLED2Breah, the
+                // same value getCurrentSelectedSequence used.
+                currSequence.Copy(m_Memory, 4, !m_bLED2Breah);             
+            }
+            
             UpdateLogoColorPickerList( m_bLED2Breah);            
         }
     }

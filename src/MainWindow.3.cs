@@ -9,6 +9,11 @@ namespace BraviRo
 {
     partial class MainWindow
     {
+        // True while the DPI light (1) or the logo (2) shows its breathing sequence, false for
+        // the rainbow (swift/flow) one; set by UpdateDpiColorPickerList / UpdateLogoColorPickerList.
+        private bool m_bLED1Breah;
+        private bool m_bLED2Breah;
+
         /// <summary>
         /// Ten colour buttons per light; the setters rely on at most ten slots. The speed radio
         /// buttons use Checked, so the handlers run only on selection, not on clear.
@@ -75,6 +80,33 @@ namespace BraviRo
             text.SetBinding(TextBox.TextProperty, b);
         }
         /// <summary>
+        /// Checks the mode buttons of the DPI light for level nLevel and of the logo as the
+        /// profile holds them (a newly checked button runs its Selected handler), then refreshes
+        /// the lighting controls.
+        /// </summary>
+        public void updateLEDUI_DPILevel(int nLevel)
+        {
+            checkLEDMode(m_Memory[0x1A9 + 145 * nLevel], LED1_OFF, LED1_ON, LED1_BREATH, LED1_SWIFT, LED1_Flow);
+            checkLEDMode(m_Memory[0x87], LED2_OFF, LED2_ON, LED2_BREATH, LED2_SWIFT, LED2_Flow);
+            ShowPage_LED(false);
+        }
+
+        /// <summary>
+        /// Mode codes: 0 off, 1 steady, 2 breathing, 4 swift, 9 flow. Any other code checks nothing.
+        /// </summary>
+        private void checkLEDMode(byte bMode, RadioButton off, RadioButton on, RadioButton breath, RadioButton swift, RadioButton flow)
+        {
+            switch (bMode)
+            {
+                case 0: off.IsChecked = true; break;
+                case 1: on.IsChecked = true; break;
+                case 2: breath.IsChecked = true; break;
+                case 4: swift.IsChecked = true; break;
+                case 9: flow.IsChecked = true; break;
+            }
+        }
+
+        /// <summary>
         /// Pass false to refresh the lighting controls from memory without switching pages.
         /// </summary>
         public void ShowPage_LED(bool LightClick = true)
@@ -100,7 +132,7 @@ namespace BraviRo
             {
                 ShowSubPage_LedBreath(LED1_BREATH);
             }
-            else if ((LED1_Flow.IsChecked == true))
+            else if (LED1_Flow.IsChecked == true || LED1_SWIFT.IsChecked == true)
             {
                 ShowSubPage_LedFlow(LED1_Flow);
             }
@@ -477,11 +509,16 @@ namespace BraviRo
 
         public void ShowCurrentLOGOBrightness()
         {
-            getCurrentLOGOSequencesAddress();
+            int nAddr = getCurrentLOGOSequencesAddress();
 
-            // The logo brightness is always read from 0x88, the steady-mode field, whatever mode
-            // is chosen. The address lookup's result is not used.
-            BRIGHT2_SLIDER.Value = m_Memory[0x88];
+            if (LED2_ON.IsChecked.Value)
+            {
+                BRIGHT2_SLIDER.Value = m_Memory[nAddr];
+            }
+            else
+            {
+                BRIGHT2_SLIDER.Value = m_Memory[nAddr + 1];
+            }
         }
 
         public void ShowCurrentDpiColorSettings()

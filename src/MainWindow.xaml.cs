@@ -1,11 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Globalization;
+using System.Windows.Data;
 
 namespace BraviRo
 {
@@ -184,7 +190,7 @@ namespace BraviRo
 
         /// <summary>
         /// Each palette button carries its function code as DataContext, and Drag_Drop copies that
-        /// code to the target. Table entries 23 to 25 are not bound to any palette button here.
+        /// code to the target. Table entries 27 to 29 are unused.
         /// </summary>
         public void createKeyFunctionBinding()
         {
@@ -211,10 +217,10 @@ namespace BraviRo
             this.BSBTNMMU.DataContext = GM62.FunctionTable[20];
             this.BSBTNMMD.DataContext = GM62.FunctionTable[21];
             this.BSDBTNMMC.DataContext = GM62.FunctionTable[22];
-            this.BSBTNMODE1.DataContext = GM62.FunctionTable[26];
-            this.BSBTNMODE2.DataContext = GM62.FunctionTable[27];
-            this.BSBTNMODE3.DataContext = GM62.FunctionTable[28];
-            this.BSBTnQLAUNCH.DataContext = GM62.FunctionTable[29];
+            this.BSBTNMODE1.DataContext = GM62.FunctionTable[23];
+            this.BSBTNMODE2.DataContext = GM62.FunctionTable[24];
+            this.BSBTNMODE3.DataContext = GM62.FunctionTable[25];
+            this.BSBTnQLAUNCH.DataContext = GM62.FunctionTable[26];
             this.BSBTNPLAY.DataContext = GM62.FunctionTable[30];
             this.BSBTNSTOP.DataContext = GM62.FunctionTable[31];
             this.BSBTNPREV.DataContext = GM62.FunctionTable[32];
@@ -896,9 +902,8 @@ namespace BraviRo
         }
 
         /// <summary>
-        /// Button index used for the macro and launcher tables. For the wheel it is the reverse of
-        /// the memory offset: BTNFU gives 26 here but 25 as an offset, and BTNFD gives 25 here but
-        /// 26.
+        /// Button index used for the macro and launcher tables. It equals the button's memory
+        /// offset.
         /// </summary>
         public int getDeviceButtonIndex(object source)
         {
@@ -919,11 +924,11 @@ namespace BraviRo
                 }
                 if (frameworkElement.Name.Equals("BTNFU"))
                 {
-                    return 26;
+                    return 25;
                 }
                 if (frameworkElement.Name.Equals("BTNFD"))
                 {
-                    return 25;
+                    return 26;
                 }
                 if (frameworkElement.Name.Equals("BTNX1"))
                 {
@@ -1026,6 +1031,372 @@ namespace BraviRo
                 default:
                     return (Style)this.TryFindResource("TSUBBTN_FRAME");
             }
+        }
+
+        private const string ShortcutsFile = "Shortcuts.txt";
+        private const string LaunchProgramsFile = "LaunchPrograms.txt";
+
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
+        /// <summary>
+        /// List item for a saved shortcut: its code as DataContext, its keys as text.
+        /// </summary>
+        public object createShortcutItem(byte[] code)
+        {
+            RadioButton radioButton = new RadioButton();
+            radioButton.Style = (Style)this.TryFindResource("TSUBBTNSHORTCUT");
+            radioButton.DataContext = code;
+            radioButton.Content = HidTable.strCodeSequnces(code);
+            radioButton.PreviewMouseLeftButtonDown += this.Drag_MouseLeftButtonDown;
+            radioButton.GiveFeedback += this.Drag_GiveFeedback;
+            return radioButton;
+        }
+
+        /// <summary>
+        /// Adds a shortcut code to Shortcuts.txt, one code a line ("2 3 4 0 0").
+        /// </summary>
+        public void appendShortcut(byte[] code)
+        {
+            File.AppendAllText(ShortcutsFile, string.Join(" ", code) + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// Drops the shortcut that was at SHORTCUTLIST position index. Position 0 is the palette
+        /// entry, so the shortcut at position i is line i - 1 of the file.
+        /// </summary>
+        public void removeShortcut(int index)
+        {
+            if (!File.Exists(ShortcutsFile))
+            {
+                return;
+            }
+            List<string> lines = new List<string>(File.ReadAllLines(ShortcutsFile));
+            if (index >= 1 && index <= lines.Count)
+            {
+                lines.RemoveAt(index - 1);
+                File.WriteAllLines(ShortcutsFile, lines);
+            }
+        }
+
+        /// <summary>
+        /// List item for a launch program: its icon as background, its path as tooltip, and the
+        /// launch code with its APPLIST position as DataContext.
+        /// </summary>
+        public object createAppItem(string path, byte index)
+        {
+            RadioButton radioButton = new RadioButton();
+            radioButton.Style = (Style)this.TryFindResource("TQLAUNCHICON");
+            radioButton.Background = this.getProgramIcon(path);
+            radioButton.ToolTip = path;
+            radioButton.DataContext = new byte[] { 15, 0, 0, 0, index };
+            radioButton.PreviewMouseLeftButtonDown += this.Drag_MouseLeftButtonDown;
+            radioButton.GiveFeedback += this.Drag_GiveFeedback;
+            return radioButton;
+        }
+
+        /// <summary>
+        /// Adds a program path to LaunchPrograms.txt, one path a line.
+        /// </summary>
+        public void appendLaunchProgram(string path)
+        {
+            File.AppendAllText(LaunchProgramsFile, path + Environment.NewLine);
+        }
+
+        /// <summary>
+        /// Path of the program at APPLIST position index (its launch index); null for 0 (the
+        /// palette entry) and for a position the list doesn't have.
+        /// </summary>
+        public string getLaunchProgram(int index)
+        {
+            if (index < 1 || index >= this.APPLIST.Children.Count)
+            {
+                return null;
+            }
+            return (this.APPLIST.Children[index] as FrameworkElement).ToolTip as string;
+        }
+
+        /// <summary>
+        /// Icon of the program at APPLIST position index; null where there is no program or no icon.
+        /// </summary>
+        public ImageBrush getLaunchProgramIcon(int index)
+        {
+            string path = this.getLaunchProgram(index);
+            return path == null ? null : this.getProgramIcon(path);
+        }
+
+        /// <summary>
+        /// The shell's large icon of a file as a brush; null when the shell has none (file gone).
+        /// </summary>
+        private ImageBrush getProgramIcon(string path)
+        {
+            SHFILEINFO shinfo = new SHFILEINFO();
+            SHGetFileInfo(path, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), SHGFI_ICON | SHGFI_LARGEICON);
+            if (shinfo.hIcon == IntPtr.Zero)
+            {
+                return null;
+            }
+            try
+            {
+                ImageBrush brush = new ImageBrush(Imaging.CreateBitmapSourceFromHIcon(shinfo.hIcon, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+                brush.Freeze();
+                return brush;
+            }
+            finally
+            {
+                DestroyIcon(shinfo.hIcon);
+            }
+        }
+
+        /// <summary>
+        /// Takes the first line holding path out of LaunchPrograms.txt.
+        /// </summary>
+        public void removeLaunchProgram(string path)
+        {
+            if (!File.Exists(LaunchProgramsFile))
+            {
+                return;
+            }
+            List<string> lines = new List<string>(File.ReadAllLines(LaunchProgramsFile));
+            if (lines.Remove(path))
+            {
+                File.WriteAllLines(LaunchProgramsFile, lines);
+            }
+        }
+
+        /// <summary>
+        /// Puts the saved shortcuts into SHORTCUTLIST after its palette entry. Lines that are not a
+        /// readable shortcut code are left out of the list and the file, so line i - 1 stays the
+        /// shortcut at position i.
+        /// </summary>
+        public void loadShortcuts()
+        {
+            if (!File.Exists(ShortcutsFile))
+            {
+                return;
+            }
+            string[] lines = File.ReadAllLines(ShortcutsFile);
+            List<string> kept = new List<string>();
+            foreach (string line in lines)
+            {
+                try
+                {
+                    byte[] code = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(byte.Parse).ToArray();
+                    this.SHORTCUTLIST.Children.Add((RadioButton)this.createShortcutItem(code));
+                    kept.Add(line);
+                }
+                catch (Exception)
+                {
+                    // Not a readable shortcut code.
+                }
+            }
+            if (kept.Count != lines.Length)
+            {
+                File.WriteAllLines(ShortcutsFile, kept);
+            }
+        }
+
+        /// <summary>
+        /// Puts the saved programs into APPLIST after its palette entry; a program's position is
+        /// its launch index.
+        /// </summary>
+        public void loadLaunchPrograms()
+        {
+            if (!File.Exists(LaunchProgramsFile))
+            {
+                return;
+            }
+            foreach (string path in File.ReadAllLines(LaunchProgramsFile))
+            {
+                if (path.Length > 0)
+                {
+                    this.APPLIST.Children.Add((RadioButton)this.createAppItem(path, (byte)this.APPLIST.Children.Count));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The path of a macro of the current group: Macros/group/name, with ".mac" appended when
+        /// bAppendExt is true.
+        /// </summary>
+        public string macroNameToPath(string name, bool bAppendExt)
+        {
+            if (bAppendExt)
+            {
+                return MacroMemory.macroFile(this.strCurrentMacroGroupName, name);
+            }
+            return Path.Combine(MacroMemory.MacroFolder, this.strCurrentMacroGroupName, name);
+        }
+
+        /// <summary>
+        /// Converts between a macro group folder (Macros/group) and the group name.
+        /// ConvertBack gives the folder of a group name, Convert the name of a folder.
+        /// </summary>
+        public class macroGroupConverter : IValueConverter
+        {
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return Path.GetFileName((string)value);
+            }
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+            {
+                return Path.Combine(MacroMemory.MacroFolder, (string)value);
+            }
+        }
+
+        /// <summary>
+        /// Fills MACROLIST with the macros (.mac files, shown without the extension) of the
+        /// current group.
+        /// </summary>
+        public void ListingMacros()
+        {
+            this.removeAllMacroItems();
+            string folder = (string)new MainWindow.macroGroupConverter().ConvertBack(this.strCurrentMacroGroupName, null, null, null);
+            if (!Directory.Exists(folder))
+            {
+                return;
+            }
+            foreach (string file in Directory.GetFiles(folder, "*" + MacroMemory.MacroExt).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+            {
+                this.MACROLIST.Children.Add(this.createMacroItem(Path.GetFileNameWithoutExtension(file)));
+            }
+        }
+
+        /// <summary>
+        /// A name not yet taken, returned without the extension. ext ".mac" looks among the
+        /// macros of the current group, ".grp" among the group folders. An empty baseName gives
+        /// "Macro 1", "Macro 2", ...; with bCopy the name is "baseName Copy", "baseName Copy 2",
+        /// ...; otherwise baseName itself, then "baseName 2", ...
+        /// </summary>
+        public string getNewFileName(string baseName, string ext, bool bCopy)
+        {
+            string prefix = baseName.Length == 0 ? "Macro" : (bCopy ? baseName + " Copy" : baseName);
+            string name = baseName.Length == 0 ? prefix + " 1" : prefix;
+            for (int i = 2; this.isNameTaken(name, ext); i++)
+            {
+                name = prefix + " " + i;
+            }
+            return name;
+        }
+
+        private bool isNameTaken(string name, string ext)
+        {
+            if (ext == ".grp")
+            {
+                return Directory.Exists((string)new MainWindow.macroGroupConverter().ConvertBack(name, null, null, null));
+            }
+            return File.Exists(this.macroNameToPath(name + ext, false));
+        }
+
+        /// <summary>
+        /// A MACROLIST item for a macro: its DataContext is the macro code, so dropping it on a
+        /// device button assigns the macro named by its content.
+        /// </summary>
+        public RadioButton createMacroItem(string name)
+        {
+            RadioButton radioButton = new RadioButton();
+            radioButton.Style = (Style)this.FindResource("TSUBBTNMACRO");
+            radioButton.Content = name;
+            radioButton.ToolTip = name;
+            radioButton.DataContext = new byte[] { 6, 0, 0, 0, 0 };
+            radioButton.Click += this.MacroItem_Clicked;
+            radioButton.PreviewMouseLeftButtonDown += this.Drag_MouseLeftButtonDown;
+            radioButton.GiveFeedback += this.Drag_GiveFeedback;
+            return radioButton;
+        }
+
+        /// <summary>
+        /// Creates the group folder, adds the group to MACROGRPLIST and selects it.
+        /// </summary>
+        public void createNewMacroGroup(string name)
+        {
+            Directory.CreateDirectory((string)new MainWindow.macroGroupConverter().ConvertBack(name, null, null, null));
+            ComboBoxItem item = this.Macro_prepareUIComboBoxItem(name);
+            this.MACROGRPLIST.Items.Add(item);
+            this.MACROGRPLIST.SelectedItem = item;
+            IsMoreThanOneItem(this.MACROGRPLIST, "Macro", 0);
+            enableMacroUI();
+        }
+
+        /// <summary>
+        /// Copies the files of sourceDirName into destDirName (created when missing), and its
+        /// subfolders too when copySubDirs is true.
+        /// </summary>
+        public void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
+        {
+            DirectoryInfo dir = new DirectoryInfo(sourceDirName);
+            Directory.CreateDirectory(destDirName);
+            foreach (FileInfo file in dir.GetFiles())
+            {
+                file.CopyTo(Path.Combine(destDirName, file.Name), false);
+            }
+            if (copySubDirs)
+            {
+                foreach (DirectoryInfo subdir in dir.GetDirectories())
+                {
+                    DirectoryCopy(subdir.FullName, Path.Combine(destDirName, subdir.Name), copySubDirs);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A MACROGRPLIST item showing the group name, with the name as its DataContext.
+        /// </summary>
+        public ComboBoxItem Macro_prepareUIComboBoxItem(string name)
+        {
+            ComboBoxItem item = new ComboBoxItem();
+            item.Content = name;
+            item.DataContext = name;
+            return item;
+        }
+
+        /// <summary>
+        /// Enables the list when it holds more than nCount items and points the resources
+        /// name + "Sel_N" / "Sel_O" at the matching combo box styles. Returns whether it does.
+        /// </summary>
+        public bool IsMoreThanOneItem(ComboBox list, string name, int nCount)
+        {
+            bool result = list.Items.Count > nCount;
+            list.IsEnabled = result;
+            if (result)
+            {
+                Application.Current.Resources[name + "Sel_N"] = Application.Current.Resources["ComboBox175x25HaveItems_N"];
+                Application.Current.Resources[name + "Sel_O"] = Application.Current.Resources["ComboBox175x25HaveItems_O"];
+            }
+            else
+            {
+                Application.Current.Resources[name + "Sel_N"] = Application.Current.Resources["ComboBox175x25NoItem_N"];
+                Application.Current.Resources[name + "Sel_O"] = Application.Current.Resources["ComboBox175x25NoItem_O"];
+            }
+            return result;
+        }
+
+        public void removeAllMacroItems()
+        {
+            this.MACROLIST.Children.Clear();
+        }
+
+        /// <summary>
+        /// Fills MACROGRPLIST with the group folders under Macros and selects the first group.
+        /// </summary>
+        public void loadMacroGroups()
+        {
+            this.MACROGRPLIST.Items.Clear();
+            if (Directory.Exists(MacroMemory.MacroFolder))
+            {
+                foreach (string folder in Directory.GetDirectories(MacroMemory.MacroFolder).OrderBy(f => f, StringComparer.OrdinalIgnoreCase))
+                {
+                    string name = (string)new MainWindow.macroGroupConverter().Convert(folder, null, null, null);
+                    this.MACROGRPLIST.Items.Add(this.Macro_prepareUIComboBoxItem(name));
+                }
+            }
+            if (this.MACROGRPLIST.Items.Count > 0)
+            {
+                this.MACROGRPLIST.SelectedIndex = 0;
+            }
+            IsMoreThanOneItem(this.MACROGRPLIST, "Macro", 0);
+            enableMacroUI();
         }
     }
 }
