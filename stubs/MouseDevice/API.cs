@@ -121,7 +121,7 @@ namespace BraviRo
 
         /// <summary>
         /// 0C C4 06 07 00 00 starts the calibration: the callback gets {0} at once, then after about
-        /// 3 s {1, pixel, squal} or {2} as mouse.txt says. Other commands are ignored.
+        /// 5 s {1, pixel, squal} or {2} as mouse.txt says. Other commands are ignored.
         /// </summary>
         public static void SendCommand(byte[] cmd, int length)
         {
@@ -135,7 +135,7 @@ namespace BraviRo
             Answer(callBack, context, new[] { 0 });
             if (m_CalTimer != null)
                 m_CalTimer.Dispose();
-            m_CalTimer = new Timer(state => Answer(callBack, context, result), null, 3000, Timeout.Infinite);
+            m_CalTimer = new Timer(state => Answer(callBack, context, result), null, 5000, Timeout.Infinite);
         }
 
         // Calls the callback on the thread that registered it (directly when that thread had no
