@@ -622,8 +622,8 @@ namespace BraviRo
 				return;
 			}
 			System.Windows.Controls.TextBox textBox = sender as System.Windows.Controls.TextBox;
-			// The typed DPI is stored as it is; the profile keeps it in steps of 50, so typing 1625
-			// stores 1625, the profile keeps 1600, and the redraw below shows 1600.
+			// The typed DPI is stored as it is: the range rule lets only the profile's steps of 50
+			// through, so the redraw below shows what was typed.
 			// Convert.ToInt16 throws on non-numeric text or values beyond 32767.
 			int num = System.Convert.ToInt16(textBox.Text);
 			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
@@ -742,8 +742,7 @@ namespace BraviRo
 					}
 				}
 			}
-			// The page is redrawn from the profile afterwards, so the sliders show the value
-			// rounded down to a multiple of 50.
+			// The page is redrawn from the profile afterwards.
 			this.UpdateUIPage_DPI();
 		}
 		private void Dispatch_DPIChanged(byte byDpi)

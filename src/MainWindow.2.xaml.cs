@@ -542,6 +542,48 @@ namespace BraviRo {
             updateCurrentLOGOColorPicker((byte)LED2R_SLIDER.Value, (byte)LED2G_SLIDER.Value, B);
         }
 
+        void SPEED_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            // The speed goes where ShowCurrentDpiSpeed reads it, in the current level's block.
+            writeLEDSpeed(m_nLEDDpi * 145 + (m_bLED1Breah ? 430 : 478), m_bLED1Breah, SPEED_SLIDER.Value);
+        }
+
+        void SPEED2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            writeLEDSpeed(m_bLED2Breah ? 140 : 188, m_bLED2Breah, SPEED2_SLIDER.Value);
+        }
+
+        void BRIGHT_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            // Steady keeps the brightness at the start of its field, the sequences one byte
+            // further, as ShowCurrentDpiBrightness reads it.
+            m_Memory[getCurrentDPILEDSequencesAddress() + (LED1_ON.IsChecked.Value ? 0 : 1)] = (byte)BRIGHT_SLIDER.Value;
+        }
+
+        void BRIGHT2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            m_Memory[getCurrentLOGOSequencesAddress() + (LED2_ON.IsChecked.Value ? 0 : 1)] = (byte)BRIGHT2_SLIDER.Value;
+        }
+
+        /// <summary>
+        /// The inverse of the speed scaling of ShowCurrentDpiSpeed and ShowCurrentLOGOSpeed: the
+        /// slider runs the other way from the speed; breathing keeps speed / 20 at nAddr, flowing
+        /// keeps speed * 50 + 100 as low + high * 255 at nAddr and nAddr + 1.
+        /// </summary>
+        private void writeLEDSpeed(int nAddr, bool bBreath, double value)
+        {
+            int nSpeed = 255 - (int)value;
+            if (bBreath)
+            {
+                m_Memory[nAddr] = (byte)(nSpeed / 20);
+            }
+            else
+            {
+                m_Memory[nAddr] = (byte)((nSpeed * 50 + 100) % 255);
+                m_Memory[nAddr + 1] = (byte)((nSpeed * 50 + 100) / 255);
+            }
+        }
+
         private void LED1_ColorPicked(object sender, RoutedEventArgs e)
         {            
             RadioButton btn = sender as RadioButton;
@@ -625,11 +667,11 @@ namespace BraviRo {
             int nAddressStart = 0x1A9 + 145 * m_nLEDDpi ;
             m_Memory[nAddressStart] = bResult;
             ShowCurrentDpiBrightness();
-            // Speed and colour settings are refreshed only for the animated modes, and the first
-            // enabled swatch is then checked so that its colour is loaded into the sliders.
+            ShowCurrentDpiColorSettings();
+            // The speed is refreshed only for the animated modes, and the first enabled swatch is
+            // then checked so that its colour is loaded into the sliders.
             if( btn.Name == "LED1_Flow" || btn.Name == "LED1_SWIFT" || btn.Name == "LED1_BREATH" ) {
                 ShowCurrentDpiSpeed();
-                ShowCurrentDpiColorSettings();
                 for( int i = 0 ; i < LED1COLOR_SEQ.Children.Count ; i++ ) {
                     if( LED1COLOR_SEQ.Children[i] is RadioButton ) {
                         RadioButton cbtn = LED1COLOR_SEQ.Children[i] as RadioButton;

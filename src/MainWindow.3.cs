@@ -43,6 +43,11 @@ namespace BraviRo
             LED2C9.Click += LED2_ColorPicked;
             LED2C10.Click += LED2_ColorPicked;
 
+            SPEED_SLIDER.ValueChanged += SPEED_ValueChanged;
+            BRIGHT_SLIDER.ValueChanged += BRIGHT_ValueChanged;
+            SPEED2_SLIDER.ValueChanged += SPEED2_ValueChanged;
+            BRIGHT2_SLIDER.ValueChanged += BRIGHT2_ValueChanged;
+
     
 
             LBTN_DPI1.Checked += OptionDPI_Selected;
@@ -118,8 +123,7 @@ namespace BraviRo
                 PageLighting.Visibility = Visibility.Visible;
             }
             // The sub-page calls must come before the Show* reads. They set m_bLED1Breah and
-            // m_bLED2Breah, and those flags choose which memory fields are read. If no LED1 branch
-            // matches, the flag keeps its last value.
+            // m_bLED2Breah, and those flags choose which memory fields are read.
             if (LED1_ON.IsChecked == true)
             {
                 ShowSubPage_LedOn(LED1_ON);

@@ -184,6 +184,9 @@ namespace BraviRo
             LinkToProgram.Tick += LinkToProgram_Tick;
 
             createKeyFunctionBinding();
+            // The level checkboxes' handlers are wired before the first DPI redraw, so a level
+            // that the profile has off also disables its controls.
+            addDpiDynamicEventHandle();
             createDpiBindValidation();
             bindingValidation(LED1R, LED1R_SLIDER);
             bindingValidation(LED1G, LED1G_SLIDER);
@@ -192,7 +195,6 @@ namespace BraviRo
             bindingValidation(LED2G, LED2G_SLIDER);
             bindingValidation(LED2B, LED2B_SLIDER);
             addKeyDynamicEventHandle();
-            addDpiDynamicEventHandle();
             addLEDDynamicEventHandle();
             InitialLanguageSetting();
 

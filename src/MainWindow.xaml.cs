@@ -640,8 +640,8 @@ namespace BraviRo
 
         /// <summary>
         /// Writes a function to a device button and returns false only when the target has no
-        /// memory offset or a dialog is cancelled. Errors thrown during assignment are swallowed,
-        /// and the method still returns true.
+        /// memory offset, a dialog is cancelled or a macro is refused. Errors thrown during
+        /// assignment are swallowed, and the method still returns true.
         /// </summary>
         public bool AssinKeyFunction(object targetObj, byte[] function, string funcName = null)
         {
@@ -710,12 +710,16 @@ namespace BraviRo
                 }
                 else if (function[0] == 6)
                 {
-                    // Macro assignments return here. They update the label, the in-memory macro
-                    // name and group, and the write-back queue, but no ProfileData slot.
+                    // Macro assignments return here. writeBackQueue puts the macro into the
+                    // button's slot and code; only a macro it accepts changes the label and the
+                    // macro name, and a refused one returns false.
+                    this.m_Memory.setMacroGroup(deviceButtonIndex, this.strCurrentMacroGroupName);
+                    if (!this.m_MacroMemory.writeBackQueue(deviceButtonIndex, funcName))
+                    {
+                        return false;
+                    }
                     deviceButtonLabel.Content = funcName;
                     this.m_Memory.setMacroName(deviceButtonIndex, funcName);
-                    this.m_Memory.setMacroGroup(deviceButtonIndex, this.strCurrentMacroGroupName);
-                    this.m_MacroMemory.writeBackQueue(deviceButtonIndex, funcName);
                     return true;
                 }
                 // The sniper code carries X and Y DPI as 16-bit little-endian values in bytes 1 to
@@ -1149,17 +1153,27 @@ namespace BraviRo
         }
 
         /// <summary>
-        /// Takes the first line holding path out of LaunchPrograms.txt.
+        /// Called once the item of program path is taken out of APPLIST: a hidden item takes its
+        /// place and its line of LaunchPrograms.txt is emptied, so every other program keeps its
+        /// position, the launch index that buttons hold.
         /// </summary>
         public void removeLaunchProgram(string path)
         {
+            // The removed place is the first whose item holds another launch index.
+            int index = 1;
+            while (index < this.APPLIST.Children.Count && ((byte[])(this.APPLIST.Children[index] as FrameworkElement).DataContext)[4] == index)
+            {
+                index++;
+            }
+            this.APPLIST.Children.Insert(index, new FrameworkElement { Visibility = Visibility.Collapsed, DataContext = new byte[] { 15, 0, 0, 0, (byte)index } });
             if (!File.Exists(LaunchProgramsFile))
             {
                 return;
             }
             List<string> lines = new List<string>(File.ReadAllLines(LaunchProgramsFile));
-            if (lines.Remove(path))
+            if (index <= lines.Count && lines[index - 1] == path)
             {
+                lines[index - 1] = string.Empty;
                 File.WriteAllLines(LaunchProgramsFile, lines);
             }
         }
@@ -1198,7 +1212,7 @@ namespace BraviRo
 
         /// <summary>
         /// Puts the saved programs into APPLIST after its palette entry; a program's position is
-        /// its launch index.
+        /// its launch index. An empty line, a removed program, keeps its place as a hidden item.
         /// </summary>
         public void loadLaunchPrograms()
         {
@@ -1208,10 +1222,8 @@ namespace BraviRo
             }
             foreach (string path in File.ReadAllLines(LaunchProgramsFile))
             {
-                if (path.Length > 0)
-                {
-                    this.APPLIST.Children.Add((RadioButton)this.createAppItem(path, (byte)this.APPLIST.Children.Count));
-                }
+                byte index = (byte)this.APPLIST.Children.Count;
+                this.APPLIST.Children.Add(path.Length > 0 ? (FrameworkElement)this.createAppItem(path, index) : new FrameworkElement { Visibility = Visibility.Collapsed, DataContext = new byte[] { 15, 0, 0, 0, index } });
             }
         }
 

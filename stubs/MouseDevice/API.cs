@@ -23,6 +23,8 @@ namespace BraviRo
 
         private const int ImageSize = 2048;
         private static readonly string[] ReportKinds = { "", "dpi", "lock", "cali", "button" };
+        // How many values each kind takes.
+        private static readonly int[] ReportValues = { 0, 1, 2, 1, 1 };
 
         private static Cal_SensorCallBack m_CalCallBack;
         private static SynchronizationContext m_CalContext;
@@ -170,7 +172,8 @@ namespace BraviRo
 
         /// <summary>
         /// The next report from reports.txt, or null: {1, level}, {2, action, level},
-        /// {3, action}, {4, button}. Lines that can't be read are dropped.
+        /// {3, action}, {4, button}. Lines that can't be read, or don't hold the number of
+        /// values their kind takes, are dropped.
         /// </summary>
         public static int[] ReadReport()
         {
@@ -186,7 +189,7 @@ namespace BraviRo
                 string[] words = lines[0].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 lines.RemoveAt(0);
                 int kind = words.Length > 1 ? Array.IndexOf(ReportKinds, words[0]) : -1;
-                if (kind <= 0)
+                if (kind <= 0 || words.Length != ReportValues[kind] + 1)
                     continue;
                 int[] values = new int[words.Length];
                 values[0] = kind;
