@@ -107,8 +107,9 @@ namespace BraviRo
             m_Tick.Interval = new TimeSpan(0, 0, 0, 1);//1秒
 
             // The callback is registered in the constructor so that device reports arriving after
-            // Start have a handler.
+            // Start have a handler, and dropped when the dialog closes.
             API.SetCal_SensorCallBack(new API.Cal_SensorCallBack(Cal_Sensor));
+            this.Closed += delegate { API.SetCal_SensorCallBack(null); };
             CaliParms = new byte[9];
         }
 

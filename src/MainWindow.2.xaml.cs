@@ -343,7 +343,7 @@ namespace BraviRo {
         {
             var desktopDC = GetDCEx(IntPtr.Zero, IntPtr.Zero, DeviceContextValues.LockWindowUpdate);
             //Convert device pixel point into logical points
-            var points = new[] { point };
+            var points = new[] { new Drawing.Point((int)point.X, (int)point.Y) };
             DPtoLP(desktopDC, points, points.Length);
 
             // This must come before ReleaseDC, because the device context may not be used after it
@@ -380,6 +380,7 @@ namespace BraviRo {
                                  Drawing.CopyPixelOperation.SourceCopy);
             else
                 g.CopyFromScreen(rect.X, rect.Y, 0, 0, rect.Size, Drawing.CopyPixelOperation.SourceCopy);
+            g.Dispose();
 
             return bmp;
         }

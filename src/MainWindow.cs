@@ -91,7 +91,7 @@ namespace BraviRo
         internal static extern IntPtr GetWindowDC(IntPtr hWnd);
 
         [DllImport("gdi32.dll")]
-        public static extern bool DPtoLP(IntPtr hdc, [In, Out] System.Windows.Point[] lpPoints, int nCount);
+        public static extern bool DPtoLP(IntPtr hdc, [In, Out] System.Drawing.Point[] lpPoints, int nCount);
 
 
         [DllImport("user32.dll")]
@@ -111,7 +111,7 @@ namespace BraviRo
 
 
         [DllImport("user32.dll")]
-        static extern bool GetCursorPos(ref System.Windows.Point lpPoint);
+        static extern bool GetCursorPos(ref System.Drawing.Point lpPoint);
 
         
 

@@ -504,7 +504,9 @@ namespace BraviRo
                                     }
                                     if ((frameworkElement as RadioButton).Style == (Style)this.TryFindResource("TSUBBTNSHORTCUT") && ((byte[])(frameworkElement as RadioButton).DataContext)[0] != 130)
                                     {
+                                        int index = this.SHORTCUTLIST.Children.IndexOf(frameworkElement);
                                         this.SHORTCUTLIST.Children.Remove(frameworkElement);
+                                        this.removeShortcut(index);
                                         this.m_draggedSource = null;
                                         return;
                                     }
