@@ -113,7 +113,6 @@ namespace BraviRo
 				case 37:
 					try
 					{
-						byte profileNum = ProfileData.ProfileNum;
 						// Only these button indexes have a stored macro name; any other index
 						// falls through to the generic macro label.
 						switch (nButtonIdx)
@@ -266,7 +265,7 @@ namespace BraviRo
 			}
 			// When bit 5 of m_Memory[7] is set, a DPI cycle assignment is shown as disabled; the
 			// same bit is set by Dispatch_LockDPI action 1 and cleared by action 0.
-			if ((int)GM62.funcDpiCycle[0] == (int)codes[0] && (m_Memory[7] & 32) == 32)
+			if (GM62.funcDpiCycle[0] == codes[0] && (m_Memory[7] & 32) == 32)
 			{
 				codes[0] = GM62.funcDisabled[0];
 			}
@@ -291,12 +290,12 @@ namespace BraviRo
 			// button as on.
 			if (ProfileData.B7[0] >= 128 && ProfileData.B7[0] != 255)
 			{
-				BUTTON_OFF.IsChecked = new bool?(true);
+				BUTTON_OFF.IsChecked = true;
 				BTNFDPI.IsEnabled = false;
 				BTNFDPI_OFF.Visibility = Visibility.Visible;
 				return;
 			}
-			BUTTON_ON.IsChecked = new bool?(true);
+			BUTTON_ON.IsChecked = true;
 			BTNFDPI.IsEnabled = true;
 			BTNFDPI_OFF.Visibility = Visibility.Collapsed;
 		}
@@ -369,25 +368,25 @@ namespace BraviRo
 
 		public void addDpiDynamicEventHandle()
 		{
-			this.IDP.Checked += new RoutedEventHandler(this.SwapToDpiIndependent);
-			this.IDP.Unchecked += new RoutedEventHandler(this.SwapToDpiDependent);
-			this.SNIPER_IDP.Checked += new RoutedEventHandler(this.SwapToSniperIndependent);
-			this.SNIPER_IDP.Unchecked += new RoutedEventHandler(this.SwapToSniperDependent);
-			this.DPTL1.Checked += new RoutedEventHandler(this.DPI1_Enabled);
-			this.DPTL1.Unchecked += new RoutedEventHandler(this.DPI1_Disabled);
-			this.DPTL2.Checked += new RoutedEventHandler(this.DPI2_Enabled);
-			this.DPTL2.Unchecked += new RoutedEventHandler(this.DPI2_Disabled);
-			this.DPTL3.Checked += new RoutedEventHandler(this.DPI3_Enabled);
-			this.DPTL3.Unchecked += new RoutedEventHandler(this.DPI3_Disabled);
-			this.DPTL4.Checked += new RoutedEventHandler(this.DPI4_Enabled);
-			this.DPTL4.Unchecked += new RoutedEventHandler(this.DPI4_Disabled);
-			this.LOW.Checked += new RoutedEventHandler(this.Selected_DoF_LOW);
-			this.MIDDLE.Checked += new RoutedEventHandler(this.Selected_DoF_MIDDLE);
-			this.HIGH.Checked += new RoutedEventHandler(this.Selected_DoF_HIGH);
-			this.ANGLE_OFF.Checked += new RoutedEventHandler(this.Selected_SNAP_OFF);
-			this.ANGLE_ON.Checked += new RoutedEventHandler(this.Selected_SNAP_ON);
-			this.BUTTON_OFF.Checked += new RoutedEventHandler(this.Selected_BUTTON_OFF);
-			this.BUTTON_ON.Checked += new RoutedEventHandler(this.Selected_BUTTON_ON);
+			this.IDP.Checked += this.SwapToDpiIndependent;
+			this.IDP.Unchecked += this.SwapToDpiDependent;
+			this.SNIPER_IDP.Checked += this.SwapToSniperIndependent;
+			this.SNIPER_IDP.Unchecked += this.SwapToSniperDependent;
+			this.DPTL1.Checked += this.DPI1_Enabled;
+			this.DPTL1.Unchecked += this.DPI1_Disabled;
+			this.DPTL2.Checked += this.DPI2_Enabled;
+			this.DPTL2.Unchecked += this.DPI2_Disabled;
+			this.DPTL3.Checked += this.DPI3_Enabled;
+			this.DPTL3.Unchecked += this.DPI3_Disabled;
+			this.DPTL4.Checked += this.DPI4_Enabled;
+			this.DPTL4.Unchecked += this.DPI4_Disabled;
+			this.LOW.Checked += this.Selected_DoF_LOW;
+			this.MIDDLE.Checked += this.Selected_DoF_MIDDLE;
+			this.HIGH.Checked += this.Selected_DoF_HIGH;
+			this.ANGLE_OFF.Checked += this.Selected_SNAP_OFF;
+			this.ANGLE_ON.Checked += this.Selected_SNAP_ON;
+			this.BUTTON_OFF.Checked += this.Selected_BUTTON_OFF;
+			this.BUTTON_ON.Checked += this.Selected_BUTTON_ON;
 			this.CN.Checked += this.Language_Selected;
 			this.DE.Checked += this.Language_Selected;
 			this.EN.Checked += this.Language_Selected;
@@ -405,7 +404,7 @@ namespace BraviRo
 			this.PageLighting.Visibility = Visibility.Hidden;
 			// The single-axis panel is shown unless IDP is checked; an unset (null) state counts
 			// as linked axes.
-			if (this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+			if (this.IDP.IsChecked == true)
 			{
 				this.DPI_DEP.Visibility = Visibility.Hidden;
 				this.DPI_IDP.Visibility = Visibility.Visible;
@@ -415,7 +414,7 @@ namespace BraviRo
 				this.DPI_DEP.Visibility = Visibility.Visible;
 				this.DPI_IDP.Visibility = Visibility.Hidden;
 			}
-			if (this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+			if (this.SNIPER_IDP.IsChecked == true)
 			{
 				this.SNIPER_DPI.Visibility = Visibility.Hidden;
 				this.SNIPER_XYDPI.Visibility = Visibility.Visible;
@@ -432,16 +431,16 @@ namespace BraviRo
 			switch (nDpi)
 			{
 				case 0:
-					this.DPI1.IsChecked = new bool?(true);
+					this.DPI1.IsChecked = true;
 					return;
 				case 1:
-					this.DPI2.IsChecked = new bool?(true);
+					this.DPI2.IsChecked = true;
 					return;
 				case 2:
-					this.DPI3.IsChecked = new bool?(true);
+					this.DPI3.IsChecked = true;
 					return;
 				case 3:
-					this.DPI4.IsChecked = new bool?(true);
+					this.DPI4.IsChecked = true;
 					return;
 				default:
 					return;
@@ -453,20 +452,20 @@ namespace BraviRo
 			// and bits 0 to 3 enable levels 1 to 4.
 			if ((ProfileData.DPIOnOff & 128) == 0)
 			{
-				this.DPI1_SLIDER.Value = (double)ProfileData.DPI1XY;
-				this.DPI2_SLIDER.Value = (double)ProfileData.DPI2XY;
-				this.DPI3_SLIDER.Value = (double)ProfileData.DPI3XY;
-				this.DPI4_SLIDER.Value = (double)ProfileData.DPI4XY;
+				this.DPI1_SLIDER.Value = ProfileData.DPI1XY;
+				this.DPI2_SLIDER.Value = ProfileData.DPI2XY;
+				this.DPI3_SLIDER.Value = ProfileData.DPI3XY;
+				this.DPI4_SLIDER.Value = ProfileData.DPI4XY;
 				return;
 			}
-			this.DPI1_SLIDERX.Value = (double)ProfileData.DPI1X;
-			this.DPI1_SLIDERY.Value = (double)ProfileData.DPI1Y;
-			this.DPI2_SLIDERX.Value = (double)ProfileData.DPI2X;
-			this.DPI2_SLIDERY.Value = (double)ProfileData.DPI2Y;
-			this.DPI3_SLIDERX.Value = (double)ProfileData.DPI3X;
-			this.DPI3_SLIDERY.Value = (double)ProfileData.DPI3Y;
-			this.DPI4_SLIDERX.Value = (double)ProfileData.DPI4X;
-			this.DPI4_SLIDERY.Value = (double)ProfileData.DPI4Y;
+			this.DPI1_SLIDERX.Value = ProfileData.DPI1X;
+			this.DPI1_SLIDERY.Value = ProfileData.DPI1Y;
+			this.DPI2_SLIDERX.Value = ProfileData.DPI2X;
+			this.DPI2_SLIDERY.Value = ProfileData.DPI2Y;
+			this.DPI3_SLIDERX.Value = ProfileData.DPI3X;
+			this.DPI3_SLIDERY.Value = ProfileData.DPI3Y;
+			this.DPI4_SLIDERX.Value = ProfileData.DPI4X;
+			this.DPI4_SLIDERY.Value = ProfileData.DPI4Y;
 		}
 		public void ShowSniperDpiSlider()
 		{
@@ -475,11 +474,11 @@ namespace BraviRo
 				// In linked mode Y is copied from X before the linked value is shown, so switching
 				// back to separate axes starts with equal values.
 				ProfileData.SniperDPIY = ProfileData.SniperDPIX;
-				this.SNIPER_SLIDERXY.Value = (double)ProfileData.SniperDPIXY;
+				this.SNIPER_SLIDERXY.Value = ProfileData.SniperDPIXY;
 				return;
 			}
-			this.SNIPER_SLIDERX.Value = (double)ProfileData.SniperDPIX;
-			this.SNIPER_SLIDERY.Value = (double)ProfileData.SniperDPIY;
+			this.SNIPER_SLIDERX.Value = ProfileData.SniperDPIX;
+			this.SNIPER_SLIDERY.Value = ProfileData.SniperDPIY;
 		}
 		private void DPI1_Enabled(bool bEnable)
 		{
@@ -529,81 +528,81 @@ namespace BraviRo
 		{
 			// DPI_Level is one-based in the profile while the selector is zero-based; a stored 2
 			// selects DPI2.
-			this.ShowSelectedDpiLevel((int)(ProfileData.DPI_Level - 1));
+			this.ShowSelectedDpiLevel(ProfileData.DPI_Level - 1);
 			this.ShowDpiSlider();
 			if ((ProfileData.DPIOnOff & 128) == 0)
 			{
-				this.IDP.IsChecked = new bool?(false);
+				this.IDP.IsChecked = false;
 			}
 			else
 			{
-				this.IDP.IsChecked = new bool?(true);
+				this.IDP.IsChecked = true;
 			}
 			this.ShowSniperDpiSlider();
 			if ((ProfileData.DPIOnOff & 64) == 0)
 			{
-				this.SNIPER_IDP.IsChecked = new bool?(false);
+				this.SNIPER_IDP.IsChecked = false;
 			}
 			else
 			{
-				this.SNIPER_IDP.IsChecked = new bool?(true);
+				this.SNIPER_IDP.IsChecked = true;
 			}
 			if ((ProfileData.DPIOnOff & 1) == 0)
 			{
-				this.DPTL1.IsChecked = new bool?(false);
+				this.DPTL1.IsChecked = false;
 			}
 			else
 			{
-				this.DPTL1.IsChecked = new bool?(true);
+				this.DPTL1.IsChecked = true;
 			}
 			if ((ProfileData.DPIOnOff & 2) == 0)
 			{
-				this.DPTL2.IsChecked = new bool?(false);
+				this.DPTL2.IsChecked = false;
 			}
 			else
 			{
-				this.DPTL2.IsChecked = new bool?(true);
+				this.DPTL2.IsChecked = true;
 			}
 			if ((ProfileData.DPIOnOff & 4) == 0)
 			{
-				this.DPTL3.IsChecked = new bool?(false);
+				this.DPTL3.IsChecked = false;
 			}
 			else
 			{
-				this.DPTL3.IsChecked = new bool?(true);
+				this.DPTL3.IsChecked = true;
 			}
 			if ((ProfileData.DPIOnOff & 8) == 0)
 			{
-				this.DPTL4.IsChecked = new bool?(false);
+				this.DPTL4.IsChecked = false;
 			}
 			else
 			{
-				this.DPTL4.IsChecked = new bool?(true);
+				this.DPTL4.IsChecked = true;
 			}
 			if (!ProfileData.AngleSnapOn)
 			{
-				this.ANGLE_OFF.IsChecked = new bool?(true);
+				this.ANGLE_OFF.IsChecked = true;
 			}
 			else
 			{
-				this.ANGLE_ON.IsChecked = new bool?(true);
+				this.ANGLE_ON.IsChecked = true;
 			}
 			// Lift-off 0 is high and 1 is middle; every other value shows low.
 			switch (ProfileData.CurrentLiftcutoff)
 			{
 				case 0:
-					this.HIGH.IsChecked = new bool?(true);
+					this.HIGH.IsChecked = true;
 					break;
 				case 1:
-					this.MIDDLE.IsChecked = new bool?(true);
+					this.MIDDLE.IsChecked = true;
 					break;
 				default:
-					this.LOW.IsChecked = new bool?(true);
+					this.LOW.IsChecked = true;
 					break;
 			}
 			// The handler is removed while the list is set from the profile so that loading does
 			// not count as a user pick; an index beyond the list falls back to the first pad.
-			this.PadLIST.SelectionChanged -= new System.Windows.Controls.SelectionChangedEventHandler(this.MousePad_Selected);
+			this.PadLIST.SelectionChanged -= this.MousePad_Selected;
 			if (ProfileData.MousePad_Number >= this.PadLIST.Items.Count)
 			{
 				this.PadLIST.SelectedIndex = 0;
@@ -626,13 +625,13 @@ namespace BraviRo
 			// through, so the redraw below shows what was typed.
 			// Convert.ToInt16 throws on non-numeric text or values beyond 32767.
 			int num = System.Convert.ToInt16(textBox.Text);
-			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked == true)
 			{
 				ProfileData.SniperDPIX = num;
 			}
 			else
 			{
-				if (textBox.Name == "SNIPER_Y" && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == true & this.SNIPER_IDP.IsChecked.HasValue)
+				if (textBox.Name == "SNIPER_Y" && this.SNIPER_IDP.IsChecked == true)
 				{
 					ProfileData.SniperDPIY = num;
 				}
@@ -640,20 +639,20 @@ namespace BraviRo
 				{
 					// A text box updates the profile only in the axis mode it belongs to, so edits
 					// to hidden boxes are ignored.
-					if ((textBox.Name == "SNIPER_XY_Y" || textBox.Name == "SNIPER_XY_X") && this.SNIPER_IDP.IsChecked.GetValueOrDefault() == false & this.SNIPER_IDP.IsChecked.HasValue)
+					if ((textBox.Name == "SNIPER_XY_Y" || textBox.Name == "SNIPER_XY_X") && this.SNIPER_IDP.IsChecked == false)
 					{
 						ProfileData.SniperDPIXY = num;
 					}
 					else
 					{
-						if (textBox.Name == "DPI1_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+						if (textBox.Name == "DPI1_X" && this.IDP.IsChecked == true)
 						{
 							ProfileData.DPI1X = num;
 							this.InformCpiChanged(this.DPI1_SLIDERX);
 						}
 						else
 						{
-							if (textBox.Name == "DPI1_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+							if (textBox.Name == "DPI1_Y" && this.IDP.IsChecked == true)
 							{
 								ProfileData.DPI1Y = num;
 								this.InformCpiChanged(this.DPI1_SLIDERY);
@@ -667,14 +666,14 @@ namespace BraviRo
 								}
 								else
 								{
-									if (textBox.Name == "DPI2_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+									if (textBox.Name == "DPI2_X" && this.IDP.IsChecked == true)
 									{
 										ProfileData.DPI2X = num;
 										this.InformCpiChanged(this.DPI2_SLIDERX);
 									}
 									else
 									{
-										if (textBox.Name == "DPI2_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+										if (textBox.Name == "DPI2_Y" && this.IDP.IsChecked == true)
 										{
 											ProfileData.DPI2Y = num;
 											this.InformCpiChanged(this.DPI2_SLIDERY);
@@ -688,14 +687,14 @@ namespace BraviRo
 											}
 											else
 											{
-												if (textBox.Name == "DPI3_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+												if (textBox.Name == "DPI3_X" && this.IDP.IsChecked == true)
 												{
 													ProfileData.DPI3X = num;
 													this.InformCpiChanged(this.DPI3_SLIDERX);
 												}
 												else
 												{
-													if (textBox.Name == "DPI3_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+													if (textBox.Name == "DPI3_Y" && this.IDP.IsChecked == true)
 													{
 														ProfileData.DPI3Y = num;
 														this.InformCpiChanged(this.DPI3_SLIDERY);
@@ -709,14 +708,14 @@ namespace BraviRo
 														}
 														else
 														{
-															if (textBox.Name == "DPI4_X" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+															if (textBox.Name == "DPI4_X" && this.IDP.IsChecked == true)
 															{
 																ProfileData.DPI4X = num;
 																this.InformCpiChanged(this.DPI4_SLIDERX);
 															}
 															else
 															{
-																if (textBox.Name == "DPI4_Y" && this.IDP.IsChecked.GetValueOrDefault() == true & this.IDP.IsChecked.HasValue)
+																if (textBox.Name == "DPI4_Y" && this.IDP.IsChecked == true)
 																{
 																	ProfileData.DPI4Y = num;
 																	this.InformCpiChanged(this.DPI4_SLIDERY);
@@ -750,20 +749,20 @@ namespace BraviRo
 			switch (byDpi)
 			{
 				case 0:
-					this.DPI1.IsChecked = new bool?(true);
-					this.LBTN_DPI1.IsChecked = new bool?(true);
+					this.DPI1.IsChecked = true;
+					this.LBTN_DPI1.IsChecked = true;
 					break;
 				case 1:
-					this.DPI2.IsChecked = new bool?(true);
-					this.LBTN_DPI2.IsChecked = new bool?(true);
+					this.DPI2.IsChecked = true;
+					this.LBTN_DPI2.IsChecked = true;
 					break;
 				case 2:
-					this.DPI3.IsChecked = new bool?(true);
-					this.LBTN_DPI3.IsChecked = new bool?(true);
+					this.DPI3.IsChecked = true;
+					this.LBTN_DPI3.IsChecked = true;
 					break;
 				case 3:
-					this.DPI4.IsChecked = new bool?(true);
-					this.LBTN_DPI4.IsChecked = new bool?(true);
+					this.DPI4.IsChecked = true;
+					this.LBTN_DPI4.IsChecked = true;
 					break;
 			}
 			// The profile keeps the one-based level; clearing IsModified marks this change as
@@ -1137,27 +1136,26 @@ namespace BraviRo
 			// The tick is stopped while the 2048-byte profile is overwritten and written to the
 			// device, and it is restarted only after the write.
 			this.m_SystemTick.Stop();
-			byte profileNum = ProfileData.ProfileNum;
 			// Each of the profiles 0 to 2 has its own default image; any other profile number
 			// leaves the data as it is, but still clears the links and writes.
-			switch (profileNum)
+			switch (ProfileData.ProfileNum)
 			{
 				case 0:
 					for (int i = 0; 2048 > i; i++)
 					{
-						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default[i];
+						ProfileData.FullData[ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default[i];
 					}
 					break;
 				case 1:
 					for (int i = 0; 2048 > i; i++)
 					{
-						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default2[i];
+						ProfileData.FullData[ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default2[i];
 					}
 					break;
 				case 2:
 					for (int i = 0; 2048 > i; i++)
 					{
-						ProfileData.FullData[(int)ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default3[i];
+						ProfileData.FullData[ProfileData.ProfileNum][i] = BraviRo.Properties.Resources.Default3[i];
 					}
 					break;
 			}
@@ -1188,31 +1186,31 @@ namespace BraviRo
 			switch (this.language.getSelectedLanguageIndex())
 			{
 				case 0:
-					this.CN.IsChecked = new bool?(true);
+					this.CN.IsChecked = true;
 					break;
 				case 1:
-					this.DE.IsChecked = new bool?(true);
+					this.DE.IsChecked = true;
 					break;
 				case 3:
-					this.ES.IsChecked = new bool?(true);
+					this.ES.IsChecked = true;
 					break;
 				case 4:
-					this.JA.IsChecked = new bool?(true);
+					this.JA.IsChecked = true;
 					break;
 				case 5:
-					this.KO.IsChecked = new bool?(true);
+					this.KO.IsChecked = true;
 					break;
 				case 6:
-					this.PT.IsChecked = new bool?(true);
+					this.PT.IsChecked = true;
 					break;
 				case 7:
-					this.RU.IsChecked = new bool?(true);
+					this.RU.IsChecked = true;
 					break;
 				case 8:
-					this.TW.IsChecked = new bool?(true);
+					this.TW.IsChecked = true;
 					break;
 				default:
-					this.EN.IsChecked = new bool?(true);
+					this.EN.IsChecked = true;
 					break;
 			}
 			this.UITranslatedByLanguage();

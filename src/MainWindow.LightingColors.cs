@@ -51,19 +51,19 @@ namespace BraviRo {
                         // covers 21 bytes from AddressStart up to AddressStart+20.
                         for( int k = 0 ; k < 7 ; k++ )
                         {
-                            var col = Color.FromRgb( (byte)m_Memory[AddressStart+k*3], 
-                                                     (byte)m_Memory[AddressStart+1+k*3],
-                                                     (byte)m_Memory[AddressStart+2+k*3]);
+                            var col = Color.FromRgb( m_Memory[AddressStart+k*3], 
+                                                     m_Memory[AddressStart+1+k*3],
+                                                     m_Memory[AddressStart+2+k*3]);
                             // Passing k>0 puts a flow bar between neighbouring swatches but never
                             // before the first one. This gives 7 swatches and 6 bars in the panel.
                             AddColorPickerToList(LIST, col.R, col.G, col.B, k>0, currentSequence.IsEnabled(k));
                         }
-                        LED1_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( (byte)m_Memory[AddressStart+0], 
-                                                                                    (byte)m_Memory[AddressStart+1],
-                                                                                    (byte)m_Memory[AddressStart+2]));
-                        NewDpiColor = Color.FromRgb( (byte)m_Memory[AddressStart+0],                                                                               
-                                                        (byte)m_Memory[AddressStart+1],
-                                                        (byte)m_Memory[AddressStart+2]);                        
+                        LED1_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( m_Memory[AddressStart+0], 
+                                                                                    m_Memory[AddressStart+1],
+                                                                                    m_Memory[AddressStart+2]));
+                        NewDpiColor = Color.FromRgb( m_Memory[AddressStart+0],                                                                               
+                                                        m_Memory[AddressStart+1],
+                                                        m_Memory[AddressStart+2]);                        
                     }
                     else {
                         // The non-rainbow block for each level sits 0x1E (30) bytes before its
@@ -77,17 +77,17 @@ namespace BraviRo {
                         }
                         
                         for (int k = 0; k < 7 ; k++) {                            
-                            var col = Color.FromRgb((byte)m_Memory[AddressStart + k * 3],
-                                                    (byte)m_Memory[AddressStart + 1 + k * 3],
-                                                    (byte)m_Memory[AddressStart + 2 + k * 3]);
+                            var col = Color.FromRgb(m_Memory[AddressStart + k * 3],
+                                                    m_Memory[AddressStart + 1 + k * 3],
+                                                    m_Memory[AddressStart + 2 + k * 3]);
                             AddColorPickerToList(LIST, col.R, col.G, col.B, k>0, currentSequence.IsEnabled(k));
                         }
-                        LED1_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( (byte)m_Memory[AddressStart+0], 
-                                                                                    (byte)m_Memory[AddressStart+1],
-                                                                                    (byte)m_Memory[AddressStart+2]));                    
-                        NewDpiColor = Color.FromRgb( (byte)m_Memory[AddressStart+0],                                                                               
-                                                        (byte)m_Memory[AddressStart+1],
-                                                        (byte)m_Memory[AddressStart+2]);
+                        LED1_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( m_Memory[AddressStart+0], 
+                                                                                    m_Memory[AddressStart+1],
+                                                                                    m_Memory[AddressStart+2]));                    
+                        NewDpiColor = Color.FromRgb( m_Memory[AddressStart+0],                                                                               
+                                                        m_Memory[AddressStart+1],
+                                                        m_Memory[AddressStart+2]);
                     }                    
                 }
             }
@@ -98,31 +98,31 @@ namespace BraviRo {
                     // and the other set starts at 0x3ED, 30 bytes earlier.
                     if( bRainbow) {
                         for (int k = 0; k < 7; k++) {
-                            var col = Color.FromRgb((byte)m_Memory[0x40B + k * 3],
-                                                    (byte)m_Memory[0x40C + k * 3],
-                                                    (byte)m_Memory[0x40D + k * 3]);
+                            var col = Color.FromRgb(m_Memory[0x40B + k * 3],
+                                                    m_Memory[0x40C + k * 3],
+                                                    m_Memory[0x40D + k * 3]);
                             AddColorPickerToList(LIST, col.R, col.G, col.B, k>0, currentSequence.IsEnabled(k));
                         }
-                        LED2_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( (byte)m_Memory[0x040B+0], 
-                                                                                    (byte)m_Memory[0x040B+1],
-                                                                                    (byte)m_Memory[0x040B+2]));                    
-                        NewDpiColor = Color.FromRgb( (byte)m_Memory[0x040B+0],                                                                               
-                                                        (byte)m_Memory[0x040B+1],
-                                                        (byte)m_Memory[0x040B+2]);
+                        LED2_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( m_Memory[0x040B+0], 
+                                                                                    m_Memory[0x040B+1],
+                                                                                    m_Memory[0x040B+2]));                    
+                        NewDpiColor = Color.FromRgb( m_Memory[0x040B+0],                                                                               
+                                                        m_Memory[0x040B+1],
+                                                        m_Memory[0x040B+2]);
                     }
                     else {
                         for (int k = 0; k < 7; k++) {
-                            var col = Color.FromRgb((byte)m_Memory[0x3ED + k * 3],
-                                                    (byte)m_Memory[0x3ED + 1 + k * 3],
-                                                    (byte)m_Memory[0x3ED + 2 + k * 3]);
+                            var col = Color.FromRgb(m_Memory[0x3ED + k * 3],
+                                                    m_Memory[0x3ED + 1 + k * 3],
+                                                    m_Memory[0x3ED + 2 + k * 3]);
                             AddColorPickerToList(LIST, col.R, col.G, col.B, k > 0, currentSequence.IsEnabled(k));
                         }
-                        LED2_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( (byte)m_Memory[0x03ED], 
-                                                                                    (byte)m_Memory[0x03ED+1],
-                                                                                    (byte)m_Memory[0x03ED+2]));                    
-                        NewDpiColor = Color.FromRgb( (byte)m_Memory[0x03ED],                                                                               
-                                                        (byte)m_Memory[0x03ED+1],
-                                                        (byte)m_Memory[0x03ED+2]);                       
+                        LED2_DISPLAY.Fill = new SolidColorBrush( Color.FromRgb( m_Memory[0x03ED], 
+                                                                                    m_Memory[0x03ED+1],
+                                                                                    m_Memory[0x03ED+2]));                    
+                        NewDpiColor = Color.FromRgb( m_Memory[0x03ED],                                                                               
+                                                        m_Memory[0x03ED+1],
+                                                        m_Memory[0x03ED+2]);                       
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace BraviRo {
                 return currentSequence[nIndex];
             }
             // When there is no sequence or no selection, the result falls back to black.
-            return Color.FromRgb(0, 0, 0); ;
+            return Color.FromRgb(0, 0, 0);
         }
 
         public Color getSelectedDPIColorFromList(Panel LIST)
@@ -244,7 +244,7 @@ namespace BraviRo {
             if (currentSequence != null && nIndex >= 0 && nIndex < 10 ) {                
                 return currentSequence[nIndex];
             }
-            return Color.FromRgb(0, 0, 0); ;
+            return Color.FromRgb(0, 0, 0);
         }
 
         public int getCurrentSelectedItemFromList(Panel LIST, bool bEnabledItem = true, bool bNeedUnchecked = false)

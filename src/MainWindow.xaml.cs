@@ -185,7 +185,7 @@ namespace BraviRo
             this.KBTN_BS.Checked += this.SubPageBasic_Selected;
             this.KBTN_AD.Checked += this.SubPageAdvance_Selected;
             this.KBTN_MC.Checked += this.SubPageMacro_Selected;
-            DraggableAdorner.operatingLayer((FrameworkElement)this.BTNFR);
+            DraggableAdorner.operatingLayer(this.BTNFR);
         }
 
         /// <summary>
@@ -238,38 +238,29 @@ namespace BraviRo
 
             // .Value throws if BUTTON_OFF is indeterminate. When it is checked, the DPI button is
             // disabled and the overlay marking it off is shown.
-            bool? isChecked = this.BUTTON_OFF.IsChecked;
-            if (isChecked.Value)
+            if (this.BUTTON_OFF.IsChecked.Value)
             {
-                this.BTNFDPI.IsEnabled = false;
                 this.BTNFDPI.IsEnabled = false;
                 this.BTNFDPI_OFF.Visibility = Visibility.Visible;
             }
             else
             {
                 this.BTNFDPI.IsEnabled = true;
-                this.BTNFDPI.IsEnabled = true;
                 this.BTNFDPI_OFF.Visibility = Visibility.Collapsed;
             }
             // Only one of the three sub-page toggles is expected to be checked. The first checked
             // one wins, and if none is checked the sub-pages are left as they are.
-            isChecked = this.KBTN_BS.IsChecked;
-            bool flag = true;
-            if (isChecked.GetValueOrDefault() == flag & isChecked.HasValue)
+            if (this.KBTN_BS.IsChecked == true)
             {
                 this.ShowSubPage_Basic();
                 return;
             }
-            isChecked = this.KBTN_AD.IsChecked;
-            flag = true;
-            if (isChecked.GetValueOrDefault() == flag & isChecked.HasValue)
+            if (this.KBTN_AD.IsChecked == true)
             {
                 this.ShowSubPage_Advance();
                 return;
             }
-            isChecked = this.KBTN_MC.IsChecked;
-            flag = true;
-            if (isChecked.GetValueOrDefault() == flag & isChecked.HasValue)
+            if (this.KBTN_MC.IsChecked == true)
             {
                 this.ShowSubPage_Macro();
             }
@@ -404,15 +395,13 @@ namespace BraviRo
                         }
                         else
                         {
-                            bool? isChecked = this.KBTN_AD.IsChecked;
-                            bool flag = true;
-                            if (isChecked.GetValueOrDefault() == flag & isChecked.HasValue)
+                            if (this.KBTN_AD.IsChecked == true)
                             {
                                 // Only the shortcut (0) and launch (5) sub-pages have removable
                                 // items. On any other advanced sub-page the drop does nothing.
                                 if (this.SUBPAGELIST.SelectedIndex == 0 || this.SUBPAGELIST.SelectedIndex == 5)
                                 {
-                                    FrameworkElement frameworkElement = this.m_draggedSource as FrameworkElement;
+                                    FrameworkElement frameworkElement = this.m_draggedSource;
                                     if (frameworkElement.GetType() == typeof(RadioButton))
                                     {
                                         string translatedMsg = this.language.getTranslatedMsg(139);
@@ -447,8 +436,7 @@ namespace BraviRo
                             // .Value throws if the macro toggle is indeterminate. The macro file
                             // is deleted before its list item is removed, and only if the file
                             // exists.
-                            isChecked = this.KBTN_MC.IsChecked;
-                            if (isChecked.Value)
+                            if (this.KBTN_MC.IsChecked.Value)
                             {
                                 int num = this.getCurrentSelectedMacro();
                                 if (num >= 0)
@@ -544,7 +532,7 @@ namespace BraviRo
                         // refuses, for example when a dialog is cancelled.
                         Style style = (sender as RadioButton).Style;
                         (sender as RadioButton).Style = radioButton.Style;
-                        (sender as RadioButton).DataContext = (byte[])radioButton.DataContext;
+                        (sender as RadioButton).DataContext = radioButton.DataContext;
                         string funcName = string.Empty;
                         byte[] array = new byte[5];
                         // Only the first 5 bytes of the function code are copied, so the source's
@@ -666,9 +654,7 @@ namespace BraviRo
                         DlgNewMacro dlgNewMacro = new DlgNewMacro();
                         dlgNewMacro.setSelectedLanguage(this.language);
                         dlgNewMacro.SkinType = 1;
-                        bool? flag = this.ShowDialog(dlgNewMacro);
-                        bool flag2 = false;
-                        if (flag.GetValueOrDefault() == flag2 & flag.HasValue)
+                        if (this.ShowDialog(dlgNewMacro) == false)
                         {
                             return false;
                         }
@@ -686,8 +672,8 @@ namespace BraviRo
                     }
                     else
                     {
-                        (targetObj as RadioButton).Background = this.getLaunchProgramIcon((int)function[4]);
-                        this.setupLauncherForUIX(targetObj, (int)function[4]);
+                        (targetObj as RadioButton).Background = this.getLaunchProgramIcon(function[4]);
+                        this.setupLauncherForUIX(targetObj, function[4]);
                     }
                 }
                 else if (function[0] == 130)
@@ -695,9 +681,7 @@ namespace BraviRo
                     DlgNewMacro dlgNewMacro = new DlgNewMacro();
                     dlgNewMacro.setSelectedLanguage(this.language);
                     dlgNewMacro.SkinType = 2;
-                    bool? flag = this.ShowDialog(dlgNewMacro);
-                    bool flag2 = false;
-                    if (flag.GetValueOrDefault() == flag2 & flag.HasValue)
+                    if (this.ShowDialog(dlgNewMacro) == false)
                     {
                         return false;
                     }
@@ -783,7 +767,7 @@ namespace BraviRo
                 string launchProgram = this.getLaunchProgram(i);
                 if (!string.IsNullOrEmpty(launchProgram))
                 {
-                    API.writeLaunchAPRegister((int)API.ProfileData.ProfileNum, deviceButtonIndex, new string[]
+                    API.writeLaunchAPRegister(API.ProfileData.ProfileNum, deviceButtonIndex, new string[]
 					{
 						launchProgram,
 						launchProgram
