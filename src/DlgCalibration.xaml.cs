@@ -204,13 +204,13 @@ namespace BraviRo
 
             string strerror = "Please enter the surface name first!";
 
-            DlgWarning m_ErrDlg = new DlgWarning();
-            m_ErrDlg.setSelectedLanguage(this.m_language);
-            m_ErrDlg.setMessage(strerror);
-            m_ErrDlg.changeSkinToUseOK();
-            MainWindow.m_CurrentDiloag = m_ErrDlg;
-            m_ErrDlg.Topmost = true;
-            m_ErrDlg.ShowDialog();
+            DlgWarning errDlg = new DlgWarning();
+            errDlg.setSelectedLanguage(this.m_language);
+            errDlg.setMessage(strerror);
+            errDlg.changeSkinToUseOK();
+            MainWindow.m_CurrentDiloag = errDlg;
+            errDlg.Topmost = true;
+            errDlg.ShowDialog();
 
             MainWindow.m_CurrentDiloag = this;
             this.IsEnabled = true;
@@ -359,8 +359,8 @@ namespace BraviRo
             {
                 // Integer division rounds down. With a duration of 64, tick 16 gives 25 and tick
                 // 63 gives 98.
-                int num = time * 100 / CalibrationDurty;
-                Percentage = num.ToString();
+                int nPercent = time * 100 / CalibrationDurty;
+                Percentage = nPercent.ToString();
             }
         }
 

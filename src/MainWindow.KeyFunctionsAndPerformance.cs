@@ -624,16 +624,16 @@ namespace BraviRo
 			// The typed DPI is stored as it is: the range rule lets only the profile's steps of 50
 			// through, so the redraw below shows what was typed.
 			// Convert.ToInt16 throws on non-numeric text or values beyond 32767.
-			int num = System.Convert.ToInt16(textBox.Text);
+			int nDpi = System.Convert.ToInt16(textBox.Text);
 			if (textBox.Name == "SNIPER_X" && this.SNIPER_IDP.IsChecked == true)
 			{
-				ProfileData.SniperDPIX = num;
+				ProfileData.SniperDPIX = nDpi;
 			}
 			else
 			{
 				if (textBox.Name == "SNIPER_Y" && this.SNIPER_IDP.IsChecked == true)
 				{
-					ProfileData.SniperDPIY = num;
+					ProfileData.SniperDPIY = nDpi;
 				}
 				else
 				{
@@ -641,90 +641,90 @@ namespace BraviRo
 					// to hidden boxes are ignored.
 					if ((textBox.Name == "SNIPER_XY_Y" || textBox.Name == "SNIPER_XY_X") && this.SNIPER_IDP.IsChecked == false)
 					{
-						ProfileData.SniperDPIXY = num;
+						ProfileData.SniperDPIXY = nDpi;
 					}
 					else
 					{
 						if (textBox.Name == "DPI1_X" && this.IDP.IsChecked == true)
 						{
-							ProfileData.DPI1X = num;
+							ProfileData.DPI1X = nDpi;
 							this.InformCpiChanged(this.DPI1_SLIDERX);
 						}
 						else
 						{
 							if (textBox.Name == "DPI1_Y" && this.IDP.IsChecked == true)
 							{
-								ProfileData.DPI1Y = num;
+								ProfileData.DPI1Y = nDpi;
 								this.InformCpiChanged(this.DPI1_SLIDERY);
 							}
 							else
 							{
 								if ((textBox.Name == "DPI1_XY_X" || textBox.Name == "DPI1_XY_Y") && !this.IDP.IsChecked.Value)
 								{
-									ProfileData.DPI1XY = num;
+									ProfileData.DPI1XY = nDpi;
 									this.InformCpiChanged(this.DPI1_SLIDER);
 								}
 								else
 								{
 									if (textBox.Name == "DPI2_X" && this.IDP.IsChecked == true)
 									{
-										ProfileData.DPI2X = num;
+										ProfileData.DPI2X = nDpi;
 										this.InformCpiChanged(this.DPI2_SLIDERX);
 									}
 									else
 									{
 										if (textBox.Name == "DPI2_Y" && this.IDP.IsChecked == true)
 										{
-											ProfileData.DPI2Y = num;
+											ProfileData.DPI2Y = nDpi;
 											this.InformCpiChanged(this.DPI2_SLIDERY);
 										}
 										else
 										{
 											if ((textBox.Name == "DPI2_XY_X" || textBox.Name == "DPI2_XY_Y") && !this.IDP.IsChecked.Value)
 											{
-												ProfileData.DPI2XY = num;
+												ProfileData.DPI2XY = nDpi;
 												this.InformCpiChanged(this.DPI2_SLIDER);
 											}
 											else
 											{
 												if (textBox.Name == "DPI3_X" && this.IDP.IsChecked == true)
 												{
-													ProfileData.DPI3X = num;
+													ProfileData.DPI3X = nDpi;
 													this.InformCpiChanged(this.DPI3_SLIDERX);
 												}
 												else
 												{
 													if (textBox.Name == "DPI3_Y" && this.IDP.IsChecked == true)
 													{
-														ProfileData.DPI3Y = num;
+														ProfileData.DPI3Y = nDpi;
 														this.InformCpiChanged(this.DPI3_SLIDERY);
 													}
 													else
 													{
 														if ((textBox.Name == "DPI3_XY_X" || textBox.Name == "DPI3_XY_Y") && !this.IDP.IsChecked.Value)
 														{
-															ProfileData.DPI3XY = num;
+															ProfileData.DPI3XY = nDpi;
 															this.InformCpiChanged(this.DPI3_SLIDER);
 														}
 														else
 														{
 															if (textBox.Name == "DPI4_X" && this.IDP.IsChecked == true)
 															{
-																ProfileData.DPI4X = num;
+																ProfileData.DPI4X = nDpi;
 																this.InformCpiChanged(this.DPI4_SLIDERX);
 															}
 															else
 															{
 																if (textBox.Name == "DPI4_Y" && this.IDP.IsChecked == true)
 																{
-																	ProfileData.DPI4Y = num;
+																	ProfileData.DPI4Y = nDpi;
 																	this.InformCpiChanged(this.DPI4_SLIDERY);
 																}
 																else
 																{
 																	if ((textBox.Name == "DPI4_XY_X" || textBox.Name == "DPI4_XY_Y") && !this.IDP.IsChecked.Value)
 																	{
-																		ProfileData.DPI4XY = num;
+																		ProfileData.DPI4XY = nDpi;
 																		this.InformCpiChanged(this.DPI4_SLIDER);
 																	}
 																}
@@ -1172,11 +1172,11 @@ namespace BraviRo
 		}
 		public void InitialLanguageSetting()
 		{
-			bool flag = this.language.selectingLanguage();
+			bool bSelected = this.language.selectingLanguage();
 			this.selectingFontFamily(this.language.getSelectedFont());
 			// When no language was chosen, the default is loaded and no language button is
 			// checked.
-			if (!flag)
+			if (!bSelected)
 			{
 				this.language.loadDefaultLanguage();
 				return;

@@ -389,12 +389,12 @@ namespace BraviRo {
         {
             // A 2x2 area is captured, but only its top-left pixel at p is returned.
             Drawing.Rectangle rect = new Drawing.Rectangle(p, new Drawing.Size(2, 2));
-            Drawing.Bitmap xx = CaptureFromScreen(rect);
-            Drawing.Color cc = xx.GetPixel(0,0);
+            Drawing.Bitmap bmp = CaptureFromScreen(rect);
+            Drawing.Color color = bmp.GetPixel(0,0);
             // The bitmap is disposed right after it is read, so the GDI+ handle is not left to the
             // finalizer.
-            xx.Dispose();
-            return cc;
+            bmp.Dispose();
+            return color;
         }
 
         public byte[] createColorPickerPixels(out int stride) {

@@ -598,8 +598,8 @@ namespace BraviRo
             //breath or frowary
             if (LED1_Flow.IsChecked == true)
             {
-                C = getSelectedDPIColorFromList(LED1COLOR_SEQ);
-                return Color.FromRgb(C.R, C.G, C.B);
+                m_FlowColor = getSelectedDPIColorFromList(LED1COLOR_SEQ);
+                return Color.FromRgb(m_FlowColor.R, m_FlowColor.G, m_FlowColor.B);
             }
             else
             {

@@ -56,7 +56,7 @@ namespace BraviRo
         public static extern int RemoveFontResourceA(string lpFileName);
 
         [DllImport("wininet.dll", EntryPoint = "InternetGetConnectedState")]
-        public static extern Boolean InternetGetConnectedState(out Int32 conState, Int32 reder);
+        public static extern Boolean InternetGetConnectedState(out Int32 conState, Int32 dwReserved);
 
         private System.Windows.Threading.DispatcherTimer LinkToProgram;
         private Languages language;
@@ -133,7 +133,7 @@ namespace BraviRo
 
         private int g_PixelsStride;
         private byte[] ColorPickerPixels;
-        private System.Windows.Media.Color C;
+        private System.Windows.Media.Color m_FlowColor;
 
         private Thread Link;
         private DispatcherTimer m_SystemTick;

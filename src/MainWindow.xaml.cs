@@ -21,7 +21,7 @@ namespace BraviRo
         {
             // The index is read before the dialog opens. The rename below writes to that slot, so
             // it assumes the list order doesn't change while the dialog is up.
-            int num = getCurrentSelectedMacro();
+            int nSelected = getCurrentSelectedMacro();
             string currMacroName = this.strCurrentMacroName;
             // With no macro selected, or with the macro file gone, nothing opens. The file check
             // uses the same name-to-path mapping as copy and delete.
@@ -48,8 +48,8 @@ namespace BraviRo
             {
                 try
                 {
-                    (this.MACROLIST.Children[num] as RadioButton).Content = dlgMacroEdit.MACRONAME.Text;
-                    (this.MACROLIST.Children[num] as RadioButton).ToolTip = dlgMacroEdit.MACRONAME.Text;
+                    (this.MACROLIST.Children[nSelected] as RadioButton).Content = dlgMacroEdit.MACRONAME.Text;
+                    (this.MACROLIST.Children[nSelected] as RadioButton).ToolTip = dlgMacroEdit.MACRONAME.Text;
                 }
                 catch (Exception)
                 {
@@ -65,28 +65,28 @@ namespace BraviRo
         /// </summary>
         private void MacroCopy_Clicked(object sender, RoutedEventArgs e)
         {
-            int num = getCurrentSelectedMacro();
-            if (num >= 0)
+            int nSelected = getCurrentSelectedMacro();
+            if (nSelected >= 0)
             {
-                string text = getSelectedMacroName(num);
-                string text2 = this.macroNameToPath(text, true);
-                if (File.Exists(text2))
+                string strMacroName = getSelectedMacroName(nSelected);
+                string strMacroPath = this.macroNameToPath(strMacroName, true);
+                if (File.Exists(strMacroPath))
                 {
-                    string text3 = getNewFileName(text, ".mac", true);
-                    File.Copy(text2, this.macroNameToPath(text3, true));
-                    this.MACROLIST.Children.Add(this.createMacroItem(text3));
+                    string strNewName = getNewFileName(strMacroName, ".mac", true);
+                    File.Copy(strMacroPath, this.macroNameToPath(strNewName, true));
+                    this.MACROLIST.Children.Add(this.createMacroItem(strNewName));
                     return;
                 }
             }
             else if (this.MACROGRPLIST.SelectedIndex >= 0 && this.MACROGRPLIST.SelectedIndex < this.MACROGRPLIST.Items.Count)
             {
-                string text4 = (string)new MainWindow.macroGroupConverter().ConvertBack(this.strCurrentMacroGroupName, null, null, null);
-                if (Directory.Exists(text4))
+                string strGroupFolder = (string)new MainWindow.macroGroupConverter().ConvertBack(this.strCurrentMacroGroupName, null, null, null);
+                if (Directory.Exists(strGroupFolder))
                 {
-                    string text3 = getNewFileName(this.strCurrentMacroGroupName, ".grp", true);
-                    string text5 = (string)new MainWindow.macroGroupConverter().ConvertBack(text3, null, null, null);
-                    DirectoryCopy(text4, text5, true);
-                    this.MACROGRPLIST.Items.Add(Macro_prepareUIComboBoxItem(text3));
+                    string strNewName = getNewFileName(this.strCurrentMacroGroupName, ".grp", true);
+                    string strNewGroupFolder = (string)new MainWindow.macroGroupConverter().ConvertBack(strNewName, null, null, null);
+                    DirectoryCopy(strGroupFolder, strNewGroupFolder, true);
+                    this.MACROGRPLIST.Items.Add(Macro_prepareUIComboBoxItem(strNewName));
                     // A count of exactly 2 right after the add means the list just grew from one
                     // group to two. Only on that step are the multi-item state and the macro UI
                     // refreshed.
@@ -110,13 +110,13 @@ namespace BraviRo
                 string translatedMsg = this.language.getTranslatedMsg(96);
                 if (this.ShowWarningDialog(translatedMsg, false, false))
                 {
-                    string text = (string)new MainWindow.macroGroupConverter().ConvertBack(this.strCurrentMacroGroupName, null, null, null);
-                    if (Directory.Exists(text))
+                    string strGroupFolder = (string)new MainWindow.macroGroupConverter().ConvertBack(this.strCurrentMacroGroupName, null, null, null);
+                    if (Directory.Exists(strGroupFolder))
                     {
                         // The index is saved before removal so the selection can be put back in
                         // about the same place.
                         int selectedIndex = this.MACROGRPLIST.SelectedIndex;
-                        Directory.Delete(text, true);
+                        Directory.Delete(strGroupFolder, true);
                         this.MACROGRPLIST.Items.RemoveAt(this.MACROGRPLIST.SelectedIndex);
                         IsMoreThanOneItem(this.MACROGRPLIST, "Macro", 0);
                         enableMacroUI();
@@ -438,19 +438,19 @@ namespace BraviRo
                             // exists.
                             if (this.KBTN_MC.IsChecked.Value)
                             {
-                                int num = this.getCurrentSelectedMacro();
-                                if (num >= 0)
+                                int nSelected = this.getCurrentSelectedMacro();
+                                if (nSelected >= 0)
                                 {
-                                    string translatedMsg2 = this.language.getTranslatedMsg(97);
-                                    if (!this.ShowWarningDialog(translatedMsg2, false, false))
+                                    string translatedMsg = this.language.getTranslatedMsg(97);
+                                    if (!this.ShowWarningDialog(translatedMsg, false, false))
                                     {
                                         return;
                                     }
-                                    string path = this.macroNameToPath(this.getSelectedMacroName(num), true);
+                                    string path = this.macroNameToPath(this.getSelectedMacroName(nSelected), true);
                                     if (File.Exists(path))
                                     {
                                         File.Delete(path);
-                                        this.MACROLIST.Children.RemoveAt(num);
+                                        this.MACROLIST.Children.RemoveAt(nSelected);
                                     }
                                 }
                             }
@@ -534,21 +534,21 @@ namespace BraviRo
                         (sender as RadioButton).Style = radioButton.Style;
                         (sender as RadioButton).DataContext = radioButton.DataContext;
                         string funcName = string.Empty;
-                        byte[] array = new byte[5];
+                        byte[] functionCode = new byte[5];
                         // Only the first 5 bytes of the function code are copied, so the source's
                         // code must be at least 5 bytes long. The copy keeps later edits (the
                         // sniper DPI and the launcher index) off the palette button's own array.
                         for (int i = 0; i < 5; i++)
                         {
-                            array[i] = ((byte[])radioButton.DataContext)[i];
+                            functionCode[i] = ((byte[])radioButton.DataContext)[i];
                         }
                         // Code type 6 carries its name in the button content, which becomes the
                         // macro name.
-                        if (array[0] == 6)
+                        if (functionCode[0] == 6)
                         {
                             funcName = radioButton.Content.ToString();
                         }
-                        if (!this.AssinKeyFunction(sender, array, funcName))
+                        if (!this.AssinKeyFunction(sender, functionCode, funcName))
                         {
                             (sender as RadioButton).Style = style;
                         }
@@ -563,7 +563,7 @@ namespace BraviRo
 
         /// <summary>
         /// Returns true to refuse the change. It refuses when the target isn't a device button. It
-        /// also refuses when the target currently shows the function for code {1,1,0,0,0} and no
+        /// also refuses when the target currently shows the left click (FunctionTable[0]) and no
         /// other device button shows it, because the count includes the target itself.
         /// </summary>
         private bool CheckLeftButton(object targetObj)
@@ -573,52 +573,45 @@ namespace BraviRo
             {
                 return true;
             }
-            string text = this.findFunctionName(new byte[]
-			{
-				1, 
-				1, 
-				0, 
-				0, 
-				0
-			}, 0);
-            if (deviceButtonLabel.Content.ToString() == text)
+            string strLeftClick = this.findFunctionName(GM62.FunctionTable[0], 0);
+            if (deviceButtonLabel.Content.ToString() == strLeftClick)
             {
-                byte b = 0;
-                if (this.BTNFL_NAME.Content.ToString() == text)
+                byte nCount = 0;
+                if (this.BTNFL_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNFR_NAME.Content.ToString() == text)
+                if (this.BTNFR_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNFD_NAME.Content.ToString() == text)
+                if (this.BTNFD_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNFW_NAME.Content.ToString() == text)
+                if (this.BTNFW_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNFU_NAME.Content.ToString() == text)
+                if (this.BTNFU_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNFDPI_NAME.Content.ToString() == text)
+                if (this.BTNFDPI_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNX1_NAME.Content.ToString() == text)
+                if (this.BTNX1_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
-                if (this.BTNX2_NAME.Content.ToString() == text)
+                if (this.BTNX2_NAME.Content.ToString() == strLeftClick)
                 {
-                    b += 1;
+                    nCount += 1;
                 }
                 // A count of 1 or less means the target is the only button holding that function.
                 // The warning is shown and the change is refused.
-                if (b <= 1)
+                if (nCount <= 1)
                 {
                     this.ShowWarningDialog(this.language.getTranslatedMsg(138), true, true);
                     return true;
@@ -658,10 +651,10 @@ namespace BraviRo
                         {
                             return false;
                         }
-                        RadioButton radioButton = (RadioButton)this.createAppItem(dlgNewMacro.strPath, (byte)this.APPLIST.Children.Count);
-                        this.APPLIST.Children.Add(radioButton);
-                        (targetObj as RadioButton).Style = radioButton.Style;
-                        (targetObj as RadioButton).Background = radioButton.Background;
+                        RadioButton appItem = (RadioButton)this.createAppItem(dlgNewMacro.strPath, (byte)this.APPLIST.Children.Count);
+                        this.APPLIST.Children.Add(appItem);
+                        (targetObj as RadioButton).Style = appItem.Style;
+                        (targetObj as RadioButton).Background = appItem.Background;
                         this.appendLaunchProgram(dlgNewMacro.strPath);
                         // The position is the last APPLIST index after the add and is cast to
                         // byte, so it wraps above 255.
@@ -688,9 +681,9 @@ namespace BraviRo
                     // Code 130 is replaced as a whole by the key code from the dialog, so the new
                     // shortcut's bytes are what go into the profile.
                     function = dlgNewMacro.KeyCode;
-                    RadioButton radioButton2 = (RadioButton)this.createShortcutItem(function);
-                    this.SHORTCUTLIST.Children.Add(radioButton2);
-                    (targetObj as RadioButton).Style = radioButton2.Style;
+                    RadioButton shortcutItem = (RadioButton)this.createShortcutItem(function);
+                    this.SHORTCUTLIST.Children.Add(shortcutItem);
+                    (targetObj as RadioButton).Style = shortcutItem.Style;
                     this.appendShortcut(function);
                     dlgNewMacro = null;
                 }
